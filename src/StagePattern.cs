@@ -1,0 +1,30 @@
+/// <summary>
+/// Wraps a 2D grid; the first dimension is indexed by row and the second is returned as that row's
+/// cells.
+/// </summary>
+public class StagePattern {
+  private string[,] pattern;
+
+  public StagePattern(string[,] pattern) {
+    this.pattern = pattern;
+  }
+
+  public string[] GetRow(int row) {
+    // Returns null when the row is out of range rather than throwing.
+    if (row < 0 || row >= pattern.GetLength(0)) {
+      return null;
+    }
+    string[] a = new string[getRowCount()];
+    for (int i = 0; i < getRowCount(); i++) {
+      a[i] = pattern[row, i];
+    }
+    return a;
+  }
+
+  /// <summary>
+  /// This is the length of the second dimension, meaning the number of cells in each row.
+  /// </summary>
+  public int getRowCount() {
+    return pattern.GetLength(1);
+  }
+}
