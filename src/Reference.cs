@@ -134,7 +134,7 @@ public class Reference : Room {
 		// Eases 15% of the remaining gap per frame and stops within 0.05 of the target; the
 		// overlay is removed only when it settled near zero.
 		if (fade) {
-			black.SetAlpha (fadeAlpha);
+			Image.SetAlpha (black, fadeAlpha);
 			fadeAlpha = Mathf.Lerp (fadeAlpha, fadeAlphaTarget, 0.15f);
 			if (Mathf.Abs (fadeAlpha - fadeAlphaTarget) < 0.05f) {
 				if (fadeAlpha < 0.1f) {
@@ -210,10 +210,10 @@ public class Reference : Room {
 		
 		if (black == null) {
 			black = new Instance (0, Logic.Cam.Y);
-			black.Set ("black");
-            black.SetScale(12);
-            black.SetAlpha(alphaStart);
-            black.SetDepth(-50);
+			Image.Set (black, "black");
+            Image.SetScale(black, 12);
+            Image.SetAlpha(black, alphaStart);
+            Position.SetDepth(black, -50);
 			fadeAlpha = alphaStart;
 		}
 	}

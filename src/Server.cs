@@ -8,7 +8,7 @@ using UnityEngine.Networking;
 /// Fetches the server time and then advances it locally between fetches.
 /// </summary>
 public class Server {
-    private static string URL = "https://api.example/prod/casual/getservertime";
+    private static string URL = Environment.GetEnvironmentVariable("SERVER_TIME_URL") ?? "https://api.example/prod/casual/getservertime";
     private static string API_KEY = "YOUR_API_KEY";
 
     //JSON returned from API

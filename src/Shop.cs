@@ -24,8 +24,8 @@ public class Shop : Room {
 	public Shop (Game game) : base (game) {
 		instances = new List <Instance>();
 		Instance background = new Instance (0, 0);
-		background.Set (game.resourceLoader.GetSprite (ResourceLoader.SHOP_BACKGROUND));
-		background.SetScale (1334f / 1000f);
+		Image.Set (background, game.resourceLoader.GetSprite (ResourceLoader.SHOP_BACKGROUND));
+		Image.SetScale (background, 1334f / 1000f);
 		instances.Add (background);
 		
 		processingPurchase = false;

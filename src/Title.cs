@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Logic;
 
 public class Title: Room
 {
@@ -906,7 +907,7 @@ public class Title: Room
         // Ads are not enabled while a sub UI is open.
         if (this.game.ui.sub == null)
         {
-            if (this.game.main.bannerAd.state == BannerAd.States.Unloaded)
+            if (this.game.main.bannerAd.state == BannerAd.States.None)
             {
                 this.game.main.bannerAd.Load();
             }

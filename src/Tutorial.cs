@@ -831,7 +831,7 @@ public class TutorialMessage
                         this.game.saveDataManager.ResetRoulette();
                         this.game.ui.Hide();
                         Title title = (Title)this.game.currentRoom;
-                        title.StartRoulette(forceRandom: true);
+                        title.StartRoulette(loginBonus: true);
                     }
                     break;
 

@@ -532,7 +532,7 @@ public class UI {
 		case "enter_reference":
 			Clear();
 			game.resourceLoader.LoadReference();
-			game.GoToRoom(new Reference(game));
+			game.GoToRoom(new Reference(game, true));
 			break;
 		case "view_reference":
 			Clear();

@@ -109,7 +109,7 @@ public class UIBuilder {
 				}
 
 				if (uiElementObj.text_outline > 0) {
-					tempText.SetOutline();
+					tempText.SetOutline(true);
 				}
 
 				if (uiElementObj.text_tag.Equals("description")) {

@@ -232,8 +232,8 @@ public class UIHaniwaCutIn : UI {
 	/// rewardRoulette grants the roulette on Clear.
 	/// </summary>
 	public void ReadyToShare() {
-		EnableButton("ok", enabled: true);
-		EnableButton("share", enabled: true);
+		EnableButton("ok", 0, true);
+		EnableButton("share", 0, true);
 		if (progressText != null) {
 			progressText.Destroy();
 			progressText = null;
@@ -335,8 +335,8 @@ public class UIHaniwaCutIn : UI {
 				progressText.SetOutline(true);
 				progressText.SetDepth(-75);
 				//disable buttons
-				EnableButton("ok", enabled: false, sprite: "HaniwaCutIn/c_btn_ok3");
-				EnableButton("share", enabled: false, sprite: "HaniwaCutIn/c_btn_share3");
+				EnableButton("ok", 0, false, "HaniwaCutIn/c_btn_ok3");
+				EnableButton("share", 0, false, "HaniwaCutIn/c_btn_share3");
 				//remove balloon
 				if (balloon != null) {
 					instances.Remove(balloon);

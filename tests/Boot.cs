@@ -1,0 +1,41 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>
+/// Starts the game as the example does, in its own process, with the commands given on standard
+/// input, and returns what it printed.
+/// </summary>
+public static class Boot {
+	/// <summary>An address on this machine where nothing answers: the game stays offline.</summary>
+	public const string NO_TIME_SERVER = "http://127.0.0.1:9/";
+
+	public static string NewSaveFolder() {
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	public static string Run(string saveFolder, string commands, string timeServer = NO_TIME_SERVER, string platform = null) {
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "Example.dll") {
+			WorkingDirectory = AppContext.BaseDirectory,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+		};
+		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saveFolder;
+		info.Environment["SERVER_TIME_URL"] = timeServer;
+		if (platform != null) info.Environment["UNITY_PLATFORM"] = platform;
+		using (Process p = Process.Start(info)) {
+			p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
+			p.StandardInput.Close();
+			string err = null;
+			p.ErrorDataReceived += (s, e) => { if (e.Data != null) err += e.Data + "\n"; };
+			p.BeginErrorReadLine();
+			string output = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			if (p.ExitCode != 0) throw new Exception("the game failed:\n" + output + err);
+			return output;
+		}
+	}
+}
