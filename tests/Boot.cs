@@ -39,3 +39,44 @@ public static class Boot {
 		}
 	}
 }
+
+/// <summary>The time server stand-in, started on a free port of this machine for one test.</summary>
+public sealed class TimeServer : IDisposable {
+	private readonly Process process;
+	public readonly string Url;
+
+	public TimeServer() {
+		int port = FreePort();
+		Url = "http://127.0.0.1:" + port + "/";
+		process = Process.Start(new ProcessStartInfo("dotnet", "TimeServer.dll " + port) {
+			WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true,
+		});
+		process.StandardOutput.ReadLine();
+	}
+
+	public static int FreePort() {
+		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		return port;
+	}
+
+	public void Dispose() {
+		process.Kill();
+		process.Dispose();
+	}
+}
+
+/// <summary>A game with only its clock and save data, for the rules that rest on them.</summary>
+public static class BareGame {
+	public static Game At(DateTime now) {
+		Game game = (Game)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Game));
+		game.timeKeeper = new TimeKeeper(game);
+		game.server = new Server(game);
+		game.server.time = now;
+		game.saveDataManager = (SaveDataManager)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(SaveDataManager));
+		game.saveDataManager.saveData = new SaveDataManager.SaveData(game);
+		return game;
+	}
+}

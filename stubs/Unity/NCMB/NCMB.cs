@@ -40,6 +40,7 @@ namespace NCMB {
 				ObjectId = new string(id);
 			}
 			saved[ObjectId] = this;
+			UnityEngine.Debug.Log("NCMB: saved " + ClassName + " object " + ObjectId);
 			if (callback != null) callback(null);
 		}
 	}

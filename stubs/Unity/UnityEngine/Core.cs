@@ -178,6 +178,7 @@ namespace UnityEngine {
 		public static int frameCount { get; private set; }
 
 		public static void Frame(bool touching, float x, float y) {
+			if (WWW.inFlight > 0) System.Threading.Thread.Sleep(1000 / 30);
 			Input.SetTouch(touching, new Vector3(x, y, 0));
 			Time.deltaTime = Time.timeScale / 30f;
 			foreach (MonoBehaviour b in started.ToList()) {

@@ -142,7 +142,12 @@ namespace UnityEngine {
 			} catch (Exception e) {
 				request = Task.FromException<HttpResponseMessage>(e);
 			}
+			System.Threading.Interlocked.Increment(ref inFlight);
+			request.ContinueWith(t => System.Threading.Interlocked.Decrement(ref inFlight));
 		}
+
+		/// <summary>Requests not yet answered: while there are any, frames take their real 1/30 s.</summary>
+		internal static int inFlight;
 
 		public bool isDone { get { return request.IsCompleted; } }
 		public override bool keepWaiting { get { return !request.IsCompleted; } }
