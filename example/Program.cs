@@ -65,6 +65,11 @@ public static class Program {
 			if (r.sprite == null || r.color.a <= 0 || p.x + w <= c.x - halfW || p.x - w >= c.x + halfW || p.y + h <= c.y - halfH || p.y - h >= c.y + halfH) continue;
 			shown.Add(Tuple.Create(p.z, "sprite " + r.sprite.name + " at " + at(p)));
 		}
+		foreach (Spine.Unity.SkeletonAnimation a in UnityEngine.Object.FindObjectsOfType<Spine.Unity.SkeletonAnimation>()) {
+			Vector3 p = a.transform.position;
+			if (Math.Abs(p.x - c.x) > halfW || Math.Abs(p.y - c.y) > halfH) continue;
+			shown.Add(Tuple.Create(p.z, "skeleton " + a.gameObject.name + " " + a.AnimationName + " at " + at(p)));
+		}
 		foreach (TMPro.TextMeshPro t in UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>()) {
 			Vector3 p = t.transform.position;
 			if (string.IsNullOrEmpty(t.text) || t.color.a <= 0 || Math.Abs(p.x - c.x) > halfW || Math.Abs(p.y - c.y) > halfH) continue;

@@ -13,19 +13,9 @@ public class ServerTimeTests {
 		return DateTime.Parse(value, CultureInfo.InvariantCulture);
 	}
 
-	/// <summary>A save made by a first start, changed as the test needs.</summary>
-	static string SaveWith(Action<SaveDataManager.SaveData> change) {
-		string folder = Boot.NewSaveFolder();
-		Boot.Run(folder, "wait 3");
-		SaveDataManager.SaveData data = SaveFile.Read(folder);
-		change(data);
-		SaveFile.Write(folder, data);
-		return folder;
-	}
-
 	[Fact]
 	public void StartFetchesTheTimeShiftedByTheSavedOffsetAndFetchesAgainAfter300Seconds() {
-		string folder = SaveWith(d => d.UtcOffset = TimeSpan.FromHours(9));
+		string folder = SaveFile.Made(d => d.UtcOffset = TimeSpan.FromHours(9));
 		using (TimeServer server = new TimeServer()) {
 			string output = Boot.Run(folder, "wait 303", server.Url);
 
@@ -67,7 +57,7 @@ public class ServerTimeTests {
 
 	[Fact]
 	public void TitleOnALaterDayResetsTheDailyCounts() {
-		string folder = SaveWith(d => {
+		string folder = SaveFile.Made(d => {
 			d.tutorialsCompleted.Add((int)Tutorial.Scenes.Intro);
 			d.lastNewDayCheck = DateTime.UtcNow.AddDays(-1);
 			d.todaysPlays = 3;
@@ -92,13 +82,13 @@ public class ServerTimeTests {
 			d.lastNewDayCheck = DateTime.UtcNow.Add(d.UtcOffset);
 			d.todaysPlays = 3;
 		};
-		string sameDay = SaveWith(playedToday);
+		string sameDay = SaveFile.Made(playedToday);
 		using (TimeServer server = new TimeServer()) {
 			Assert.DoesNotContain("New day!", Boot.Run(sameDay, "wait 4", server.Url));
 		}
 		Assert.Equal(3, SaveFile.Read(sameDay).todaysPlays);
 
-		string offline = SaveWith(d => { playedToday(d); d.lastNewDayCheck = d.lastNewDayCheck.AddDays(-1); });
+		string offline = SaveFile.Made(d => { playedToday(d); d.lastNewDayCheck = d.lastNewDayCheck.AddDays(-1); });
 		Assert.DoesNotContain("New day!", Boot.Run(offline, "wait 4"));
 		Assert.Equal(3, SaveFile.Read(offline).todaysPlays);
 	}

@@ -6,7 +6,7 @@ using System.Globalization;
 using System.Net;
 using System.Text;
 
-public static class Program {
+static class Program {
 	public static void Main(string[] args) {
 		string port = args.Length > 0 ? args[0] : "8080";
 		HttpListener listener = new HttpListener();
