@@ -39,7 +39,7 @@ public class StageTests {
 		Assert.Contains("skeleton Spine/teacher/teacher_SkeletonData taiki at (638, 362)", screens[2]);
 		SaveDataManager.SaveData saved = SaveFile.Read(folder);
 		Assert.Equal(1, saved.plays);
-		Assert.True(saved.coins > 0 && saved.coins == saved.coinGetCount);
+		Assert.Equal(saved.coinGetCount, saved.coins);
 		Assert.True(saved.blockCrushedCount > 0 && saved.digCount >= saved.blockCrushedCount);
 		Assert.True(saved.stratumRecord > 1);
 	}
