@@ -69,7 +69,8 @@ public class BookTests {
 
 	[Fact]
 	public void NewHaniwaCutInsOneAtATimeShareAndAreSeenOnce() {
-		// The first haniwa stands twice in the collected list, so it gets two cut-ins.
+		// The first haniwa stands twice in the collected list, so it gets two cut-ins; they come in
+		// random order.
 		string folder = Save(d => Collected(d, 1, 1, 2));
 		string output = Boot.Run(folder, "wait 9;screen;tap 190 67;wait 1;screen;wait 6;screen;tap 560 67;wait 5;screen;tap 560 67;wait 5;tap 560 67;wait 4;screen",
 			platform: "IPhonePlayer");
@@ -77,11 +78,11 @@ public class BookTests {
 
 		Assert.Contains("3 new haniwa!", screens[0]);
 		Assert.Contains("sprite Images/UI/HaniwaCutIn/c_btn_share3 at (190, 67)", screens[1]);
-		Assert.Contains("Share: Plain Haniwa", screens[2]);
+		Assert.Matches("Share: (Plain|Dancing) Haniwa", screens[2]);
 		Assert.Contains("sprite Images/UI/HaniwaCutIn/c_btn_ok at (560, 67)", screens[2]);
 		string gif = System.Text.RegularExpressions.Regex.Match(output, "On saved, path: (.*)").Groups[1].Value;
 		Assert.True(System.IO.File.Exists(gif));
-		Assert.Contains("text \"Plain Haniwa\" at (375, 412)", screens[3]);
+		Assert.Matches("text \"(Plain|Dancing) Haniwa\" at \\(375, 412\\)", screens[3]);
 		Assert.Contains("text \"Roulette\"", screens[4]);
 		SaveDataManager.SaveData saved = SaveFile.Read(folder);
 		Assert.Equal(new[] { 1, 2 }, saved.haniwaSeen.OrderBy(i => i));
