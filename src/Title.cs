@@ -877,6 +877,12 @@ public class Title: Room
 
     private void EnableNotifications()
     {
+        if (this.game.ui.sub == null)
+        {
+            this.HideAd();
+            this.game.ui.CreateSubUI("push_notification");
+            this.game.ui.sub.Load("ui_push_notification", true);
+        }
     }
 
     private void RequestReview()

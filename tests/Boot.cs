@@ -25,7 +25,7 @@ public static class Boot {
 		};
 		info.Environment["UNITY_PERSISTENT_DATA_PATH"] = saveFolder;
 		info.Environment["SERVER_TIME_URL"] = timeServer;
-		if (platform != null) info.Environment["UNITY_PLATFORM"] = platform;
+		info.Environment["UNITY_PLATFORM"] = platform ?? string.Empty;
 		using (Process p = Process.Start(info)) {
 			p.StandardInput.Write(commands.Replace(";", "\n") + "\n");
 			p.StandardInput.Close();

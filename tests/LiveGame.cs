@@ -23,6 +23,11 @@ public static class LiveGame {
 		for (int i = 0; i < seconds * 30; i++) PlayerLoop.Frame(false, 0, 0);
 	}
 
+	public static void Tap(float x, float y) {
+		PlayerLoop.Frame(true, x, y);
+		PlayerLoop.Frame(false, x, y);
+	}
+
 	/// <summary>A stage of the area with its player started, not yet the current room.</summary>
 	public static Stage NewStage(int area) {
 		game.resourceLoader.LoadStage();

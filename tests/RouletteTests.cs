@@ -137,3 +137,31 @@ public class RouletteTests {
 		Assert.Contains((int)Tutorial.Scenes.Roulette, SaveFile.Read(folder).tutorialsCompleted);
 	}
 }
+
+[Collection("live game")]
+public class VideoErrorTests {
+	[Fact]
+	public void WithoutAVideoInTimeOneMoreSpinShowsTheErrorPopupUntilOk() {
+		Game game = LiveGame.game;
+		SaveFile.AllTutorialsDone(game.saveDataManager.saveData);
+		game.saveDataManager.saveData.haniwaCollected.Clear();
+		VAMPUnitySDK.NoFillForTest = true;
+		try {
+			Title title = (Title)game.GoToRoom(new Title(game, false));
+			LiveGame.Run(3);
+			title.StartRoulette(false);
+			LiveGame.Run(1);
+			title.SpinRouletteOnceMore();
+			LiveGame.Run(29);
+			Assert.Null(game.ui.sub);
+			LiveGame.Run(2);
+			Assert.IsType<UIErrorPopup>(game.ui.sub);
+
+			LiveGame.Tap(375, 607);
+			LiveGame.Run(1);
+			Assert.Null(game.ui.sub);
+		} finally {
+			VAMPUnitySDK.NoFillForTest = false;
+		}
+	}
+}

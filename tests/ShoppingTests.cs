@@ -179,3 +179,31 @@ public class SaveRulesTests {
 		Assert.Equal(0, save.saveData.coins);
 	}
 }
+
+[Collection("live game")]
+public class PaidPurchaseTests {
+	[Fact]
+	public void EvenAPaidPurchaseGrantsNothingWhenTheReceiptCheckRefuses() {
+		Game game = LiveGame.game;
+		IAPManager store = UnityEngine.GameObject.Find("Main").GetComponent<Main>().iapManager;
+		UnityEngine.Purchasing.UnityPurchasing.PaidForTest = true;
+		// Receipts are checked on the phones only.
+		Environment.SetEnvironmentVariable("UNITY_PLATFORM", "IPhonePlayer");
+		bool granted = false;
+		System.IO.TextWriter console = Console.Out;
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		Console.SetOut(log);
+		try {
+			store.Purchase("store_item_1", () => granted = true);
+			LiveGame.Run(1);
+		} finally {
+			Console.SetOut(console);
+			Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+			UnityEngine.Purchasing.UnityPurchasing.PaidForTest = false;
+			store.Finish();
+		}
+		Assert.Contains("ERROR: POST appleVerifier.js refused", log.ToString());
+		Assert.False(granted);
+		Assert.DoesNotContain(RouletteItem.Types.SkipMovie, game.saveDataManager.saveData.purchasedToys);
+	}
+}

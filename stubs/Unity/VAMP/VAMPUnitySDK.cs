@@ -37,9 +37,12 @@ public static class VAMPUnitySDK {
 		if (debugMode) Debug.Log("VAMP: init placement " + placement + (testMode ? " (test)" : ""));
 	}
 
+	/// <summary>Set only by a test's own call: no ad is ever filled, so none gets ready.</summary>
+	public static bool NoFillForTest;
+
 	public static void load() {
 		// A load still under way goes on, unless its runner object is gone.
-		if (ready || (loading && runner != null)) return;
+		if (ready || NoFillForTest || (loading && runner != null)) return;
 		loading = true;
 		GetRunner().StartCoroutine(Load());
 	}
