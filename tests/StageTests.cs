@@ -36,12 +36,13 @@ public class StageTests {
 		Assert.Contains("skeleton Spine/enji/enji_SkeletonData", screens[0]);
 		Assert.Matches("text \"[1-9][0-9]*m\" at \\(625, 1197\\)", screens[0]);
 		Assert.Contains("skeleton Spine/end/end_SkeletonData end", screens[1]);
+		Assert.Contains("sprite Images/Backgrounds/g_bg2_1shabby", screens[1]);
 		Assert.Contains("skeleton Spine/teacher/teacher_SkeletonData taiki at (638, 362)", screens[2]);
 		SaveDataManager.SaveData saved = SaveFile.Read(folder);
 		Assert.Equal(1, saved.plays);
 		Assert.Equal(saved.coinGetCount, saved.coins);
 		Assert.True(saved.blockCrushedCount > 0 && saved.digCount >= saved.blockCrushedCount);
-		Assert.True(saved.stratumRecord > 1);
+		Assert.True(saved.stratumRecord >= 3);
 	}
 
 	[Fact]
