@@ -60,6 +60,7 @@ public class ShoppingTests {
 
 		string owned = Boot.Run(Save(d => d.purchasedToys.Add(RouletteItem.Types.HalfCoolDownTime)), TO_DOJO + ";tap 375 52;wait 3;screen");
 		Assert.Contains("sprite Images/UI/Shop/t_btn_item3 at (585, 797)", owned);
+		Assert.Contains("text \"Sold out\" at (585, 797)", owned);
 		Assert.Contains("sprite Images/UI/Shop/t_btn_set3 at (375, 217)", owned);
 		Assert.Contains("text \"USD 0.99\" at (585, 627)", owned);
 	}
