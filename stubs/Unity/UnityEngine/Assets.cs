@@ -76,13 +76,12 @@ namespace UnityEngine {
 		public float panStereo;
 		public bool isPlaying { get; private set; }
 		public bool paused { get; private set; }
-		public AudioClip lastOneShot { get; private set; }
 
 		public void Play() { isPlaying = true; paused = false; }
 		public void Stop() { isPlaying = false; paused = false; }
 		public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
 		public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
-		public void PlayOneShot(AudioClip shot) { lastOneShot = shot; }
+		public void PlayOneShot(AudioClip shot) { }
 	}
 }
 

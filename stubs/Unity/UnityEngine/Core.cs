@@ -175,7 +175,6 @@ namespace UnityEngine {
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static List<Coroutine> coroutines = new List<Coroutine>();
 		internal static List<Object> destroyedThisFrame = new List<Object>();
-		public static int frameCount { get; private set; }
 
 		public static void Frame(bool touching, float x, float y) {
 			if (WWW.inFlight > 0) System.Threading.Thread.Sleep(1000 / 30);
@@ -203,7 +202,6 @@ namespace UnityEngine {
 			}
 			behaviours.RemoveAll(b => b.destroyed);
 			destroyedThisFrame.Clear();
-			frameCount++;
 		}
 
 		/// <summary>Sends OnApplicationPause or OnApplicationQuit to every live behaviour.</summary>

@@ -149,7 +149,6 @@ namespace UnityEngine {
 		/// <summary>Requests not yet answered: while there are any, frames take their real 1/30 s.</summary>
 		internal static int inFlight;
 
-		public bool isDone { get { return request.IsCompleted; } }
 		public override bool keepWaiting { get { return !request.IsCompleted; } }
 
 		public string text { get { Finish(); return body; } }
@@ -173,7 +172,7 @@ namespace UnityEngine {
 		public AndroidJavaObject(string className, params object[] args) { }
 		public T Call<T>(string method, params object[] args) where T : class { return new AndroidJavaObject(method) as T; }
 		public void Call(string method, params object[] args) { }
-		public T Get<T>(string field) { return (T)(object)Screen.dpi; }
+		public T Get<T>(string field) { return field == "xdpi" || field == "ydpi" ? (T)(object)Screen.dpi : default(T); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {
