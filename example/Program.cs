@@ -62,7 +62,9 @@ public static class Program {
 		foreach (SpriteRenderer r in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>()) {
 			Vector3 p = r.transform.position, s = r.transform.localScale;
 			float w = r.sprite == null ? 0 : r.sprite.rect.width * 0.005f * Math.Abs(s.x), h = r.sprite == null ? 0 : r.sprite.rect.height * 0.005f * Math.Abs(s.y);
-			if (r.sprite == null || r.color.a <= 0 || p.x + w <= c.x - halfW || p.x - w >= c.x + halfW || p.y + h <= c.y - halfH || p.y - h >= c.y + halfH) continue;
+			// In view only where it overlaps the view by at least one screen pixel.
+			float px = 2 * halfH / UnityEngine.Screen.height;
+			if (r.sprite == null || r.color.a <= 0 || p.x + w <= c.x - halfW + px || p.x - w >= c.x + halfW - px || p.y + h <= c.y - halfH + px || p.y - h >= c.y + halfH - px) continue;
 			shown.Add(Tuple.Create(p.z, "sprite " + r.sprite.name + " at " + at(p)));
 		}
 		foreach (Spine.Unity.SkeletonAnimation a in UnityEngine.Object.FindObjectsOfType<Spine.Unity.SkeletonAnimation>()) {

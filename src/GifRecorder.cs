@@ -126,6 +126,7 @@ public class GifRecorder {
 				break;
 			}
 			case RuntimePlatform.Android: {
+				ShareTwitter();
 				break;
 			}
 			default: {

@@ -21,6 +21,7 @@ public class Main : MonoBehaviour {
 
 	private Game game;
 	private List<Coroutine> borderTweens = new List<Coroutine>();
+	private List<Instance> borders = new List<Instance>();
 
 	void Start() {
 		Application.targetFrameRate = 30;
@@ -62,6 +63,7 @@ public class Main : MonoBehaviour {
 			Image.SetAlpha(border, 0f);
 			Position.SetDepth(border, -99);
 			borderTweens.Add(Image.TweenToAlpha(border, 1f, 1f));
+			borders.Add(border);
 		}
 	}
 
@@ -74,6 +76,10 @@ public class Main : MonoBehaviour {
 
 	void Update() {
 		game.Update();
+		// The borders follow the camera, so they stay just outside the design area.
+		for (int i = 0; i < borders.Count; i++) {
+			Position.Set(borders[i], Cam.X, Cam.Y + (i * 2 - 1) * (DESIGN_HEIGHT * 0.5f + 600f));
+		}
 	}
 
 	void OnApplicationPause(bool paused) {

@@ -53,7 +53,11 @@ public class UIReviewRequest : UI {
 			case "review":
 				//open up app store page
 				Clear();
-				UnityEngine.Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.app");
+				if (Application.platform == RuntimePlatform.IPhonePlayer) {
+					UnityEngine.Application.OpenURL("https://itunes.apple.com/app/horuhoru/id0000000000?action=write-review");
+				} else {
+					UnityEngine.Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.app");
+				}
 
 				//tapjoy
 				game.tapjoyAgent.TrackEvent("レビュー", "レビュー遷移", "レビュー訴求", null, 1);

@@ -84,6 +84,7 @@ public class VampPlayer
 		Debug.Log(string.Format("VAMP Completed with {0} {1}", placementAndPriceOfReward[0], placementAndPriceOfReward[1]));
 		// The view is counted and saved before the listener is told.
 		game.saveDataManager.saveData.videoViews++;
+		game.saveDataManager.saveData.todaysVideoViews++;
         game.saveDataManager.Save();
 		if(listener != null)
 			listener.DidComplete();

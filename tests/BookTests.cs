@@ -19,7 +19,7 @@ public class BookTests {
 	public void BookShowsEveryHaniwaInOrderAndPagesThrough() {
 		string folder = Save(d => { Collected(d, 1, 2); d.haniwaSeen.AddRange(new[] { 1, 2 }); });
 		string output = Boot.Run(folder, TO_BOOK + ";screen;tap 695 1008;wait 2;screen;tap 695 1008;wait 2;screen;tap 196 631;wait 2;screen;"
-			+ "tap 375 868;wait 3;screen;tap 560 67;wait 3;screen;" + string.Concat(Enumerable.Repeat("tap 695 1008;wait 1;", 23)) + "screen");
+			+ "tap 375 868;wait 3;screen;tap 190 67;wait 7;tap 560 67;wait 3;screen;" + string.Concat(Enumerable.Repeat("tap 695 1008;wait 1;", 23)) + "screen", platform: "Android");
 		string[] screens = output.Split("--\n");
 
 		Assert.Contains("text \"Complete: 8%\"", screens[0]);
@@ -36,6 +36,7 @@ public class BookTests {
 		Assert.DoesNotContain("z_btn_kwsk", screens[2]);
 		Assert.Contains("text \"Plain Haniwa\" at (375, 1160)", screens[3]);
 		Assert.Contains("skeleton Spine/Haniwa/cutin_plain/cutin_plain_SkeletonData", screens[4]);
+		Assert.Contains("attempt twitter gif share\nNo twitter session -> Init()\nTwitter: ", output);
 		Assert.DoesNotContain("cutin_plain", screens[5]);
 		Assert.Contains("text \"Haniwa Book\"", screens[5]);
 		Assert.Contains("sprite Images/UI/Reference/o_triangle_r3 at (695, 1008)", screens[6]);

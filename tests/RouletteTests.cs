@@ -61,6 +61,7 @@ public class RouletteTests {
 		// The second prize is a new item, or coins when it lands on coins or the item it has.
 		Assert.Equal(2, saved.activeRouletteItems.Count + (saved.coins > 0 ? 1 : 0));
 		Assert.Equal(1, saved.videoViews);
+		Assert.Equal(1, saved.todaysVideoViews);
 	}
 
 	[Fact]

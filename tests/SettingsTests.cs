@@ -68,6 +68,7 @@ public class SettingsTests {
 		string cancelled = Boot.Run(Save(d => d.currentArea = 2), "wait 8;tap 245 627;wait 2;screen");
 		Assert.DoesNotContain("Enjoying the game?", cancelled.Split("--\n")[0]);
 		Assert.DoesNotContain("OpenURL", cancelled);
+		Assert.Contains("OpenURL: https://itunes.apple.com/app/", Boot.Run(Save(d => d.currentArea = 2), "wait 8;tap 505 627;wait 2", platform: "IPhonePlayer"));
 	}
 
 	[Fact]

@@ -15,15 +15,19 @@ public class StageTests {
 	public void IntroTutorialTeachesRightLeftAndDigThenGoesOnAsAStage() {
 		string folder = Boot.NewSaveFolder();
 		string output = Boot.Run(folder, TO_TITLE_TUTORIAL + ";tap 375 667;wait 1;" + PLAY + ";wait 4;screen;"
-			+ "tap 650 500;wait 2;screen;tap 100 500;wait 2;screen;tap " + DIG + ";wait 2;tap " + DIG + ";wait 2;tap " + DIG + ";wait 2;"
+			+ "tap 650 500;wait 2;screen;tap 100 500;wait 2;screen;tap " + DIG + ";wait 2;tap " + DIG + ";wait 2;screen;tap " + DIG + ";wait 2;"
 			+ "hold " + DIG + " 10;screen");
 		string[] screens = output.Split("--\n");
 
 		Assert.Contains("text \"Tap the right side", screens[0]);
+		// The tutorial's own shades stand at the screen's middle; Main's borders stay out of view.
+		Assert.DoesNotMatch("sprite Images/black at \\(\\d+, (?!667\\))", screens[0]);
 		Assert.Contains("text \"Tap the left side", screens[1]);
 		Assert.Contains("text \"Tap the middle", screens[2]);
-		Assert.Contains("sprite Images/UI/button_pause at (695, 1282)", screens[3]);
-		Assert.Matches("text \"[1-9][0-9]*m\" at \\(625, 1197\\)", screens[3]);
+		Assert.Contains("text \"Something is inside", screens[3]);
+		Assert.Contains("sprite Images/Haniwa/haniwa_silhouette_face at (375, ", screens[3]);
+		Assert.Contains("sprite Images/UI/button_pause at (695, 1282)", screens[4]);
+		Assert.Matches("text \"[1-9][0-9]*m\" at \\(625, 1197\\)", screens[4]);
 		Assert.Contains((int)Tutorial.Scenes.Intro, SaveFile.Read(folder).tutorialsCompleted);
 	}
 
