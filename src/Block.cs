@@ -307,8 +307,10 @@ public class Block : GridObject {
 	public void StartFever() {
 		hasFever = true;
 		SetHaniwa();
-		// This assumes SetHaniwa produced a haniwa; it is null when no haniwa can appear here.
-		Image.SetScale(haniwa, 0.1f);
+		// SetHaniwa produces no haniwa where none can appear here; FeverUpdate then skips this block.
+		if (haniwa != null) {
+			Image.SetScale(haniwa, 0.1f);
+		}
 	}
 
 	public void EndFever() {

@@ -271,6 +271,15 @@ public class CoinStack : VampListener {
   }
 
   public override void DidClose() {
+    // Closed before the video completed (DidComplete removes the button): no reward, and the
+    // button takes taps again, with the next video loading.
+    if (button != null) {
+      game.main.vamp.Load();
+      buttonEnabled = true;
+      game.ui.SetActive(true);
+      title.ShowAd();
+      return;
+    }
     // The one-second wait lets the ad close before the finish animation and the reward play.
     Utils.WaitUntilAction(1, () => {
       Finish();

@@ -224,10 +224,11 @@ public class Game {
 
 	/// <summary>
 	/// The cost grows 8% per level from 100 and is rounded to two significant digits. At level 30,
-	/// 100*1.08^29 floors to 931, which becomes 930.
+	/// 100*1.08^29 floors to 931, which becomes 930. From about level 220 the cost passes the int
+	/// range, so it is held at int.MaxValue, which rounds to 2,100,000,000.
 	/// </summary>
 	public int GetLevelUpCost() {
-		int level = UnityEngine.Mathf.FloorToInt(100 * UnityEngine.Mathf.Pow(1.08f, PlayerLevel - 1));
+		int level = (int)System.Math.Min(UnityEngine.Mathf.Floor(100 * UnityEngine.Mathf.Pow(1.08f, PlayerLevel - 1)), int.MaxValue);
 		float digitNum = UnityEngine.Mathf.Floor(UnityEngine.Mathf.Log10(level) + 1);
 		float baseD = UnityEngine.Mathf.Pow(10, digitNum - 2);
 		level = (int)(UnityEngine.Mathf.Round(level / baseD) * baseD);

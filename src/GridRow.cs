@@ -100,9 +100,15 @@ public class GridRow {
 
 		for (int i = 0; i < 5; i++) {
 			hardness_ = 0;
+			placeHaniwa = false;
+			haniwaRare = false;
 			UsePattern(pattern, i, 0);
 			if (hardness_ > 0) {
-				cells[i].PlaceBlock(stage, hardness_);
+				Block block = (Block) cells[i].PlaceBlock(stage, hardness_);
+
+				if(placeHaniwa) {
+					block.SetHaniwa(haniwaRare);
+				}
 			}
 		}
 	}

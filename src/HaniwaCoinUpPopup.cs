@@ -84,9 +84,7 @@ public class HaniwaCoinUpPopup : Popup {
 
         stars = new List<Logic.Instance>();
         for(int i = 0; i < 3; i++) {
-            // Star x positions are absolute, not relative to x, so the stars only line up when x
-            // is 0.
-            Logic.Instance star = new Logic.Instance(148 + 17 * i, y + 165);
+            Logic.Instance star = new Logic.Instance(x + 148 + 17 * i, y + 165);
             Logic.SpriteResource starRes = game.resourceLoader.GetSprite(ResourceLoader.HANIWA_INFO_STAR_OFF);
             // The first star is always lit; star i is lit once PlayerLevel reaches the (i-1)th
             // coin-up level, if one exists.

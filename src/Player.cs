@@ -157,6 +157,7 @@ public class Player : GridObject
                 }
             }
             Position.Set(shadow, spine.X, spine.Y - 100);
+            Position.Set(instance, spine.X, spine.Y);
             switch (shadowState)
             {
                 // Each frame moves the alpha halfway toward its target, so the fade gets close but
@@ -252,7 +253,7 @@ public class Player : GridObject
                         {
                             // Dig direction is the sign of the offset from the player, so blocks
                             // are pushed away from the player.
-                            block.Dig(level, (int) Mathf.Sign(x+i), (int) Mathf.Sign(y+j));
+                            block.Dig(level, System.Math.Sign(x+i), System.Math.Sign(y+j));
                             count++;
                             // Each dug block takes one orbiting shovel out of view. When the
                             // block's shovel effect is destroyed, the destroy action shows a
@@ -269,7 +270,7 @@ public class Player : GridObject
                             }
                             float xx = stage.GetX(cell.col);
                             float yy = stage.GetY(cell.row);
-                            float vec = Mathf.Sign(xx - instance.X);
+                            float vec = System.Math.Sign(xx - instance.X);
                             // Directly above or below the player, the sign is 0, so a side is
                             // chosen at random so the effect still faces one way.
                             if (vec == 0)

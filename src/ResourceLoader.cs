@@ -647,7 +647,7 @@ public class ResourceLoader
 		LoadSprite(CARPENTER_TASK_DONE);
 		LoadSprite(CARPENTER_TASK_DONE_COVER);
 		LoadSprite(CARPENTER_KIRAKIRA);
-		LoadSprite(KINDERGARTEN_PHOTO[game.CurrentArea]);
+		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
 		// Mathf.Min keeps the index at or below 8, the last slot of KINDERGARTEN_PHOTO. For
 		// example, an area value of 9 reads slot 8.
 		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
@@ -671,6 +671,7 @@ public class ResourceLoader
 		UnloadSprite(CARPENTER_TASK_DONE);
 		UnloadSprite(CARPENTER_TASK_DONE_COVER);
 		UnloadSprite(CARPENTER_KIRAKIRA);
+		UnloadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
 		UnloadSprite(CARPENTER_PHOTO_NO_MORE);
 		UnloadSprite(CARPENTER_HANIWA_NO_MORE);
 	}

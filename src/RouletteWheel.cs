@@ -260,8 +260,8 @@ public class RouletteWheel : VampListener
 				texts.Add(t1);
 				string desc = game.textLoader.Get("roulette_item_description_" + RouletteItem.names[id]);
 				
-				t1.SetFont("regular");
 				t1 = new UITextPro(game.ui, 50.0f, Y - 144.0f, string.Empty, desc);
+				t1.SetFont("regular");
 				t1.SetDepth(baseDepth - 4.0f);
 				t1.SetWrapping(true, 1.25f, TextAlignmentOptions.Left);
 				texts.Add(t1);
@@ -328,9 +328,9 @@ public class RouletteWheel : VampListener
 					game.tapjoyAgent.SetCohortVideoViews();
 					game.tapjoyAgent.SetCohortTodaysVideoViews();
 					showVideo = false;
+					spinner.Destroy();
+					spinner = null;
 				}
-				spinner.Destroy();
-				spinner = null;
 			}
 			else
 			{

@@ -32,18 +32,18 @@ public class SaveDataManager {
     public void Save() {
         // File.Create truncates the previous save before writing, so a failure mid-write leaves a
         // partial file.
-        FileStream file = File.Create(filePath);
-        formatter.Serialize(file, saveData);
-        file.Close();
+        using (FileStream file = File.Create(filePath)) {
+            formatter.Serialize(file, saveData);
+        }
     }
 
     public void Load() {
         if (File.Exists(filePath)) {
-            FileStream file = File.Open(filePath, FileMode.Open);
             // The binder rejects any type outside the allow-list and throws
             // SerializationException, which is not caught here.
-            saveData = (SaveData)formatter.Deserialize(file);
-            file.Close();
+            using (FileStream file = File.Open(filePath, FileMode.Open)) {
+                saveData = (SaveData)formatter.Deserialize(file);
+            }
         } else {
             Debug.Log("creating blank savedata");
             saveData = new SaveData(game);

@@ -27,8 +27,8 @@ public class ScrollBar : Logic.Instance {
     public override void Update() {
         // Maps yView from 0 to listHeight - viewHeight onto the track between yTop and yBottom,
         // clamped so the thumb stays inside, then lowered by 10. If listHeight equals viewHeight
-        // the ratio divides by zero.
-        Logic.Position.Set(this, X, Mathf.Clamp(view.yTop - (halfHeight * scale) - (view.viewHeight - (halfHeight * scale * 2)) * (view.yView / (view.listHeight - view.viewHeight)), view.yBottom + halfHeight * scale, view.yTop - halfHeight * scale) -10);
+        // there is nothing to scroll and the thumb stays at the top.
+        Logic.Position.Set(this, X, Mathf.Clamp(view.yTop - (halfHeight * scale) - (view.viewHeight - (halfHeight * scale * 2)) * (view.listHeight == view.viewHeight ? 0 : view.yView / (view.listHeight - view.viewHeight)), view.yBottom + halfHeight * scale, view.yTop - halfHeight * scale) -10);
         Logic.Image.SetScale(this, 1, scale);
     }
 

@@ -278,9 +278,10 @@ public class Stage : Room
     Image.Set(groundHole, game.resourceLoader.GetSprite(ResourceLoader.TITLE_GROUND_HOLE));
     Image.SetScale(groundHole, 2f);
 
-    // The start cell comes from the stratum row count of area 1, whatever the current area is.
-    // That row index must exist within the first GRIDHEIGHT rows, or the indexing throws.
-    GridCell start = gridRows[game.stageLoader.GetStratumRows(1, 0)].GetCell((int)Mathf.Floor(GRIDWIDTH / 2f));
+    // The start row is the row count of this area's opening stratum, where the tutorial's
+    // landscape row also stands. That row index must exist within the first GRIDHEIGHT rows, or
+    // the indexing throws.
+    GridCell start = gridRows[game.stageLoader.GetStratumRows(this.area, 0)].GetCell((int)Mathf.Floor(GRIDWIDTH / 2f));
     
     // player
     this.player = new Player(game.main, this.game, this, start, game.PlayerLevel);
@@ -911,8 +912,8 @@ public class Stage : Room
     switch (skill.type)
     {
       case Skill.Types.ExtraStrength:
-        // Removes a fixed 5 levels, which matches the boost only when the level formula gave 5.
-        this.player.IncreaseLevel(-5);
+        // Removes the levels that UseSkill added.
+        this.player.IncreaseLevel(-(game.skillsLoader.GetInitialValue((int)skill.type) + game.skillsLoader.GetLevelUpValue((int)skill.type) * (skill.level - 1)));
         break;
       case Skill.Types.TimeFreeze:
         // This assumes the freeze image is backgrounds[1], the only entry added after the base

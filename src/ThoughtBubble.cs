@@ -43,10 +43,9 @@ public class ThoughtBubble : Logic.Instance
 		
 		foreach (string a in wordCategories)
 		{
-			if (a.Equals("haniwa"))
+			// With no haniwa collected yet, [haniwa] takes a word from the haniwa word list below.
+			if (a.Equals("haniwa") && game.saveDataManager.saveData.haniwaCollected.Count > 0)
 			{
-				// Requires at least one collected haniwa when the message contains [haniwa]; with
-				// an empty list Random.Range(0, 0) returns 0 and the index is out of range.
 				int count = game.saveDataManager.saveData.haniwaCollected.Count;
 
 				while (str.Contains("[haniwa]"))

@@ -539,9 +539,8 @@ public class Title: Room
             }
             else if (this.game.saveDataManager.saveData.haniwaSeen.Count > 0)
             {
-                // FloorToInt keeps the index below Count, since Random.Range with floats can
-                // return values up to the maximum.
-                id = this.game.saveDataManager.saveData.haniwaSeen[Mathf.FloorToInt(UnityEngine.Random.Range(0f, this.game.saveDataManager.saveData.haniwaSeen.Count))];
+                // The int Range excludes its maximum, so the index stays below Count.
+                id = this.game.saveDataManager.saveData.haniwaSeen[UnityEngine.Random.Range(0, this.game.saveDataManager.saveData.haniwaSeen.Count)];
             }
             else 
             { 

@@ -89,13 +89,17 @@ public class TitleHaniwa
 	}
 	
 	/// <summary>
-	/// The sprite variant only moves its base y here; its drawn position is updated on the next
-	/// Update.
+	/// Moves the base position and the drawn figure of either variant.
 	/// </summary>
 	public void Move(float x, float y)
 	{
 		this.x += x;
 		this.y += y;
+		
+		if (inst != null)
+		{
+			Logic.Position.Move(inst, x, y);
+		}
 		
 		if (spineInst != null)
 		{

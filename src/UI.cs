@@ -360,8 +360,8 @@ public class UI {
 	}
 
 	/// <summary>
-	/// The first call only finds and caches the gauge and does not resize it; the size applies from
-	/// the second call on. The cache keeps its tag until ClearGauge.
+	/// The first call finds and caches the gauge, and every call resizes it. The cache keeps its tag
+	/// until ClearGauge.
 	/// </summary>
 	public void UpdateGauge(string tag, float size) {
 		if (gauge == null) {
@@ -374,7 +374,8 @@ public class UI {
 					}
 				}
 			}
-		} else {
+		}
+		if (gauge != null) {
 			gauge.SetSize(size);
 		}
 	}

@@ -34,11 +34,11 @@ public class UIButton : UIElement {
 		enabled = enable;
 		if (enabled) {
 			Logic.Image.Set(this, sprite);
-			if (buttonType == 0) text.Move(0, 5);
+			if (buttonType == 0 && text != null) text.Move(0, 5);
 		}
 		else {
 			Logic.Image.Set(this, ui.GetSprite("UI/" + spriteDisabledPath));
-			if (buttonType == 0) text.Move(0, -5);
+			if (buttonType == 0 && text != null) text.Move(0, -5);
 		}
 	}
 

@@ -147,7 +147,8 @@ public class UIElement : Logic.Instance {
 	}
 
 	private void FinishTween(System.Action endAction) {
-		StopTween();
+		// The tween ends here, so it is counted down once below rather than by StopTween.
+		currentTween = null;
 		ui.CountStartTween(-1);
 		if (endAction != null) endAction();
 		// Text and gauges leave the UI's update list once their tween ends.
@@ -203,10 +204,11 @@ public class UIElement : Logic.Instance {
 		FinishTween(endAction);
 	}
 
-	// Stop any ongoing tween
+	// Stop any ongoing tween; a stopped tween never reaches FinishTween, so it is counted down here
 	private void StopTween() {
 		if (currentTween != null) {
 			currentTween = Logic.Utils.StopCoroutines(currentTween);
+			ui.CountStartTween(-1);
 		}
 	}
 

@@ -39,6 +39,8 @@ public class UIGauge : UIElement {
 	}
 
 	public void SetSize(float size) {
+		// A gauge hidden for being too small shows again once it grows.
+		if (this.size < 0.01f && size >= 0.01f) SetVisible(true);
 		this.size = size;
 		// Sizes below 0.01 hide the gauge.
 		if (size < 0.01f) SetVisible(false); // Disappear if too small

@@ -47,8 +47,8 @@ public class UIHaniwaCutIn : UI {
 		haniwa = null;
 		onTitle = false;
 		// On the title the Spine instance is created at once and played from "anime1"; elsewhere
-		// it is created after 0.35 s, so haniwa stays null briefly and Update, Clear or "share" in
-		// that window would dereference null.
+		// it is created after 0.35 s, and actions wait for it (fullyLoaded), as Update, Clear and
+		// "share" use it.
 		if (game.currentRoom is Title) {
 			onTitle = true;
 			haniwa = new SpineInstance(0, -16, 0, 0, "cutin_" + name, "anime1", false, "Haniwa/");
@@ -94,15 +94,16 @@ public class UIHaniwaCutIn : UI {
 				});
 			}
 			// count starts at 0 on the title and 50 elsewhere, so the reference path skips the
-			// 40-frame fix sound and reaches the 60-66 effects sooner; it is already fullyLoaded.
+			// 40-frame fix sound and reaches the 60-66 effects sooner; it is fullyLoaded with its
+			// animation.
 			count = 0;
 		} else {
 			haniwaAnimTween = Utils.WaitUntilAction(0.35f, () => {
 				haniwa = new SpineInstance(0, -16, 0, 0, "cutin_" + name, "anime2", true, "Haniwa/");
 				haniwa.SetDepth(-70, false);
+				fullyLoaded = true;
 			});
 			count = 50;
-			fullyLoaded = true;
 		}
 		instances = new List<Instance>();
 		hide = false;

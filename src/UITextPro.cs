@@ -18,7 +18,7 @@ public class UITextPro : UIElement {
 	private int languageOverride;
 	private fontSizes fontSize;
 
-	public UITextPro(UI ui, float x, float y, string tag, string text, int forceLanguage=-1) : base(ui, x, y, 0) {
+	public UITextPro(UI ui, float x, float y, string tag, string text, int forceLanguage=-1) : base(ui, x, y, -9) {
 		this.tag = tag;
 		textId = string.Empty;
 		languageOverride = forceLanguage;

@@ -74,6 +74,7 @@ public class FlyingHaniwa : StageObject {
                 dirAdd *= -1;
                 if (step >= steps.Length) {
                     step = 0;
+                    steps = new int[] {40, 45};
                 }
             }
             // Walks the tracked cell upward as Y passes each row; a null cell means it has left

@@ -54,6 +54,24 @@ public class DigRulesTests {
 	}
 
 	[Fact]
+	public void ASidewaysStepOntoGroundTakesThePlayersInstanceAlong() {
+		Stage stage = LiveGame.NewStage(1);
+		Player player = stage.player;
+		GridCell next = stage.GetCell(player.GetCell().col + 1, player.GetCell().row);
+		next.Destroy();
+		stage.GetCell(next.col, next.row + 1).Destroy();
+		stage.GetCell(next.col, next.row + 1).PlaceBlock(stage, 1);
+		LiveGame.Run(1);
+
+		Assert.True(player.Move(1, 0));
+		for (int i = 0; i < 8; i++) player.Update();
+
+		Assert.Equal(next, player.GetCell());
+		Assert.Equal(stage.GetX(next.col), player.GetInstance().X, 2);
+		stage.Destroy();
+	}
+
+	[Fact]
 	public void HaniwaRewardGrowsAtItsCoinUpLevels() {
 		Game game = LiveGame.game;
 		// The first haniwa is worth 10 and doubles at level 3, then is worth four times at 12.

@@ -165,4 +165,29 @@ public class VideoErrorTests {
 			VAMPUnitySDK.NoFillForTest = false;
 		}
 	}
+
+	[Fact]
+	public void AVideoBonusClosedBeforeItsEndPaysNothingAndItsButtonTakesTapsAgain() {
+		Game game = LiveGame.game;
+		SaveFile.AllTutorialsDone(game.saveDataManager.saveData);
+		game.saveDataManager.saveData.haniwaCollected.Clear();
+		for (int i = 0; i < 9 && game.tutorial.HasStarted(); i++) game.tutorial.NextMessage();
+		Title title = (Title)game.GoToRoom(new Title(game, false));
+		LiveGame.Run(3);
+		title.AddBonusHaniwa(null);
+		LiveGame.Run(3);
+		long coins = game.Coins;
+		VAMPUnitySDK.ClosedEarlyForTest = true;
+		try {
+			LiveGame.Tap(161, 865);
+			LiveGame.Run(5);
+			Assert.Equal(coins, game.Coins);
+		} finally {
+			VAMPUnitySDK.ClosedEarlyForTest = false;
+		}
+
+		LiveGame.Tap(161, 865);
+		LiveGame.Run(5);
+		Assert.True(game.Coins > coins);
+	}
 }

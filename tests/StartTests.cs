@@ -18,6 +18,8 @@ public class StartTests {
 		Assert.Contains("text \"Ancient clay figures:", screens[2]);
 		Assert.Contains("text \"Let's dig!", screens[3]);
 		Assert.Contains("sprite Images/UI/title_board", screens[3]);
+		// A label stays in front of its button when the disabled button moves it.
+		Assert.True(screens[3].IndexOf("text \"Shop\" at (125, 87)") < screens[3].IndexOf("sprite Images/UI/button_shop3"));
 	}
 
 	[Fact]

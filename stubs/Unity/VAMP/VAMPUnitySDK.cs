@@ -1,6 +1,7 @@
 // Stand-in for the VAMP video ad SDK for Unity: no ad network here, so a load makes an ad ready a few
 // frames later (VAMPDidReceive) and showing it plays a placeholder video for a second, then sends
-// VAMPDidComplete and VAMPDidClose. Messages go to the object given to initVAMP, as "placement,price".
+// VAMPDidComplete and VAMPDidClose (only the close when a test has the viewer close it early).
+// Messages go to the object given to initVAMP, as "placement,price".
 using System.Collections;
 using UnityEngine;
 
@@ -40,6 +41,9 @@ public static class VAMPUnitySDK {
 	/// <summary>Set only by a test's own call: no ad is ever filled, so none gets ready.</summary>
 	public static bool NoFillForTest;
 
+	/// <summary>Set only by a test's own call: the viewer closes each video before its end.</summary>
+	public static bool ClosedEarlyForTest;
+
 	public static void load() {
 		// A load still under way goes on, unless its runner object is gone.
 		if (ready || NoFillForTest || (loading && runner != null)) return;
@@ -69,7 +73,7 @@ public static class VAMPUnitySDK {
 	private static IEnumerator Play() {
 		Debug.Log("VAMP: playing video ad " + placementId);
 		for (int i = 0; i < PlayFrames; i++) yield return null;
-		Send("VAMPDidComplete");
+		if (!ClosedEarlyForTest) Send("VAMPDidComplete");
 		Send("VAMPDidClose");
 	}
 
