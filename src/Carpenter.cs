@@ -19,7 +19,7 @@ public class Carpenter : Room {
 
 		// The next area is clamped to 8, so on the last area the requirements and photo still come
 		// from area 8 and the noMore flag hides them.
-		int livingArea = Mathf.Min(game.CurrentArea + 1, 8);
+		int livingArea = Mathf.Min(game.CurrentArea + 1, Game.MAX_AREAS);
 
 		int haniwa1 = game.stageLoader.GetUnlockReqHaniwa(livingArea, 0);
 		int haniwa2 = game.stageLoader.GetUnlockReqHaniwa(livingArea, 1);
@@ -33,7 +33,7 @@ public class Carpenter : Room {
 
 		// True only on the final area; every requirement, name, progress and cost is then shown as
 		// unknown.
-		bool noMore = game.CurrentArea == 8;
+		bool noMore = game.CurrentArea == Game.MAX_AREAS;
 
         SpriteResource noPhoto;
 

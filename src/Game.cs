@@ -260,11 +260,11 @@ public class Game {
 	}
 
 	/// <summary>
-	/// The base is the level-up cost capped at 450,000,000, matching MAX_COIN_BONUS, then scaled
+	/// The base is the level-up cost capped at MAX_COIN_BONUS (450,000,000), then scaled
 	/// and rounded up.
 	/// </summary>
 	public int GetCoinReward(float coefficient) {
-		int i = UnityEngine.Mathf.CeilToInt(UnityEngine.Mathf.Min(GetLevelUpCost(), 450 * 1000 * 1000) * coefficient);
+		int i = UnityEngine.Mathf.CeilToInt(UnityEngine.Mathf.Min(GetLevelUpCost(), MAX_COIN_BONUS) * coefficient);
 		UnityEngine.Debug.Log("coin reward: " + i);
 		return i;
 	}

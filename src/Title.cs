@@ -95,7 +95,7 @@ public class Title: Room
         this.camSpeed = 0;
         // The stage sits directly below the title ground, one stratum deep at 200 units per row;
         // for example 5 rows put the stop point at -1000.
-        this.playerStopY = -this.game.stageLoader.GetStratumRows(1, 0) * 200;
+        this.playerStopY = -this.game.stageLoader.GetStratumRows(1, 0) * Stage.CELLHEIGHT;
         this.stageUIPos = 256;
         this.fadeIn = false;
         this.fadeAlpha = 1;
@@ -129,7 +129,7 @@ public class Title: Room
         this.AddInstance(0, -520, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_GROUND_1), 3);
         // Placed 256 below the stop point so it lines up with where the camera settles once the
         // dig reaches the stage.
-        Logic.Instance stage = this.AddInstance(0, this.playerStopY + -256, this.game.resourceLoader.GetSprite(ResourceLoader.STAGE_BACKGROUND[this.game.CurrentArea, 0]), 100);
+        Logic.Instance stage = this.AddInstance(0, this.playerStopY + Stage.CAM_OFFSET, this.game.resourceLoader.GetSprite(ResourceLoader.STAGE_BACKGROUND[this.game.CurrentArea, 0]), 100);
         Logic.Image.SetScale(stage, 2);
         this.AddInstance(0, -361.5f, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_SAND_1), 3);
         this.AddInstance(0, -318, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_SAND_2), 6);
@@ -674,7 +674,7 @@ public class Title: Room
                         float y = Logic.Cam.Y;
 
                         this.camSpeed = Mathf.Lerp(this.camSpeed, 1, 0.1f);
-                        Logic.Cam.SetPosition(0, Mathf.Lerp(Logic.Cam.Y, this.playerStopY + -256, this.camSpeed));
+                        Logic.Cam.SetPosition(0, Mathf.Lerp(Logic.Cam.Y, this.playerStopY + Stage.CAM_OFFSET, this.camSpeed));
                         // The UI moves by the same camera delta so it stays fixed on screen.
                         this.game.ui.Move(0, Logic.Cam.Y - y);
 
