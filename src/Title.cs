@@ -958,8 +958,7 @@ public class Title: Room
         // animation and after 0.7s opens the hole, builds the stage and sets the player moving.
         this.HideAd();
 
-        bool clearCache = Caching.ClearCache();
-        if (clearCache)
+        if (Caching.ClearCache())
         {
             Debug.Log("Cleared cache");
         }
