@@ -228,11 +228,11 @@ public class Game {
 	/// range, so it is held at int.MaxValue, which rounds to 2,100,000,000.
 	/// </summary>
 	public int GetLevelUpCost() {
-		int level = (int)System.Math.Min(UnityEngine.Mathf.Floor(100 * UnityEngine.Mathf.Pow(1.08f, PlayerLevel - 1)), int.MaxValue);
-		float digitNum = UnityEngine.Mathf.Floor(UnityEngine.Mathf.Log10(level) + 1);
+		int cost = (int)System.Math.Min(UnityEngine.Mathf.Floor(100 * UnityEngine.Mathf.Pow(1.08f, PlayerLevel - 1)), int.MaxValue);
+		float digitNum = UnityEngine.Mathf.Floor(UnityEngine.Mathf.Log10(cost) + 1);
 		float baseD = UnityEngine.Mathf.Pow(10, digitNum - 2);
-		level = (int)(UnityEngine.Mathf.Round(level / baseD) * baseD);
-		return level;
+		cost = (int)(UnityEngine.Mathf.Round(cost / baseD) * baseD);
+		return cost;
 	}
 
 	/// <summary>
@@ -264,9 +264,9 @@ public class Game {
 	/// and rounded up.
 	/// </summary>
 	public int GetCoinReward(float coefficient) {
-		int i = UnityEngine.Mathf.CeilToInt(UnityEngine.Mathf.Min(GetLevelUpCost(), MAX_COIN_BONUS) * coefficient);
-		UnityEngine.Debug.Log("coin reward: " + i);
-		return i;
+		int reward = UnityEngine.Mathf.CeilToInt(UnityEngine.Mathf.Min(GetLevelUpCost(), MAX_COIN_BONUS) * coefficient);
+		UnityEngine.Debug.Log("coin reward: " + reward);
+		return reward;
 	}
 
 	/// <summary>
