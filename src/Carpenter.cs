@@ -12,19 +12,19 @@ public class Carpenter : Room {
 
 		instances = new List<Instance>();
 
-		Instance bg;
+		Instance instance;
 
-		bg = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_BACKGROUND), 0, 0, 20);
-		Image.SetScale(bg, 1.334f);
+		instance = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_BACKGROUND), 0, 0, 20);
+		Image.SetScale(instance, 1.334f);
 
 		// The next area is clamped to 8, so on the last area the requirements and photo still come
 		// from area 8 and the noMore flag hides them.
-		int livingArea = Mathf.Min(game.CurrentArea + 1, Game.MAX_AREAS);
+		int nextArea = Mathf.Min(game.CurrentArea + 1, Game.MAX_AREAS);
 
-		int haniwa1 = game.stageLoader.GetUnlockReqHaniwa(livingArea, 0);
-		int haniwa2 = game.stageLoader.GetUnlockReqHaniwa(livingArea, 1);
-		int req1 = game.stageLoader.GetUnlockReqAmount(livingArea, 0);
-		int req2 = game.stageLoader.GetUnlockReqAmount(livingArea, 1);
+		int haniwa1 = game.stageLoader.GetUnlockReqHaniwa(nextArea, 0);
+		int haniwa2 = game.stageLoader.GetUnlockReqHaniwa(nextArea, 1);
+		int req1 = game.stageLoader.GetUnlockReqAmount(nextArea, 0);
+		int req2 = game.stageLoader.GetUnlockReqAmount(nextArea, 1);
 
 		// Progress is capped at the requirement, so the equality test below marks a task done even
 		// when more were collected.
@@ -35,7 +35,7 @@ public class Carpenter : Room {
 		// unknown.
 		bool noMore = game.CurrentArea == Game.MAX_AREAS;
 
-        SpriteResource noPhoto;
+        SpriteResource nextAreaPhoto;
 
         SpriteResource sprite = Haniwa.sprites[haniwa1];
 
@@ -43,8 +43,8 @@ public class Carpenter : Room {
 			sprite = game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_HANIWA_NO_MORE);
 		}
 
-		bg = AddInstance(sprite, -246, 216, 18);
-		Image.SetScale(bg, 0.85f);
+		instance = AddInstance(sprite, -246, 216, 18);
+		Image.SetScale(instance, 0.85f);
 
 		if(current1 == req1 && !noMore) {
 			AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_TASK_DONE), 0, 263, 19);
@@ -56,7 +56,7 @@ public class Carpenter : Room {
 			// A requirement with none collected yet shows its figure pixelated, matching the
 			// unknown name below.
 			if(current1 == 0 && !noMore) {
-				Image.Pixelate(bg);
+				Image.Pixelate(instance);
 			}
 		}
 
@@ -66,8 +66,8 @@ public class Carpenter : Room {
 			sprite = game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_HANIWA_NO_MORE);
 		}
 
-		bg = AddInstance(sprite, -246, 96, 14);
-		Image.SetScale(bg, 0.85f);
+		instance = AddInstance(sprite, -246, 96, 14);
+		Image.SetScale(instance, 0.85f);
 
 		if(current2 == req2 && !noMore) {
 			AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_TASK_DONE), 0, 143, 15);
@@ -77,45 +77,45 @@ public class Carpenter : Room {
 			AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_TASK_COVER), -246, 117, 13);
 
 			if(current2 == 0 && !noMore) {
-				Image.Pixelate(bg);
+				Image.Pixelate(instance);
 			}
 		}
 
 		AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_LINE), 0, 51, 0);
 
-		float r, o;
+		float offset, tilt;
 
 		// Each photo sits inside a frame tilted by a random angle of up to 5 degrees either way;
-		// the photo is pushed r units along the direction perpendicular to the tilt so it stays
+		// the photo is pushed offset units along the direction perpendicular to the tilt so it stays
 		// aligned with the frame.
-		r = 8;
-		o = UnityEngine.Random.Range(-5f, 5f);
-		bg = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_S), -204, -158, -1);
-		Image.SetAngle(bg, o);
+		offset = 8;
+		tilt = UnityEngine.Random.Range(-5f, 5f);
+		instance = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_S), -204, -158, -1);
+		Image.SetAngle(instance, tilt);
 
-		bg = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.KINDERGARTEN_PHOTO[game.CurrentArea]), -204 + Position.LengthDirX(r, o + 90), -158 + Position.LengthDirY(r, o + 90), -2);
-		Image.SetScale(bg, 0.4f);
-		Image.SetAngle(bg, o);
+		instance = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.KINDERGARTEN_PHOTO[game.CurrentArea]), -204 + Position.LengthDirX(offset, tilt + 90), -158 + Position.LengthDirY(offset, tilt + 90), -2);
+		Image.SetScale(instance, 0.4f);
+		Image.SetAngle(instance, tilt);
 
-		r = 16;
-		o = UnityEngine.Random.Range(-5f, 5f);
-		bg = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_M), 134, -110, -3);
-		Image.SetAngle(bg, o);
+		offset = 16;
+		tilt = UnityEngine.Random.Range(-5f, 5f);
+		instance = AddInstance(game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_M), 134, -110, -3);
+		Image.SetAngle(instance, tilt);
 
 		// Unless on the final area, the second frame shows the next area's photo, scaled down and
 		// pixelated.
-		noPhoto = game.resourceLoader.GetSprite(ResourceLoader.KINDERGARTEN_PHOTO[livingArea]);
+		nextAreaPhoto = game.resourceLoader.GetSprite(ResourceLoader.KINDERGARTEN_PHOTO[nextArea]);
 
 		if(noMore) {
-			noPhoto = game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_NO_MORE);
+			nextAreaPhoto = game.resourceLoader.GetSprite(ResourceLoader.CARPENTER_PHOTO_NO_MORE);
 		}
 
-		bg = AddInstance(noPhoto, 134 + Position.LengthDirX(r, o + 90), -110 + Position.LengthDirY(r, o + 90), -4);
-		Image.SetAngle(bg, o);
+		instance = AddInstance(nextAreaPhoto, 134 + Position.LengthDirX(offset, tilt + 90), -110 + Position.LengthDirY(offset, tilt + 90), -4);
+		Image.SetAngle(instance, tilt);
 
 		if(!noMore) {
-			Image.SetScale(bg, 0.7f);
-			Image.Pixelate(bg);
+			Image.SetScale(instance, 0.7f);
+			Image.Pixelate(instance);
 		}
 
 		game.ui.Load("ui_carpenter");
@@ -163,7 +163,7 @@ public class Carpenter : Room {
 		// sprites depending on whether the coins already cover the cost; otherwise the sparkle
 		// effect is created instead.
 		if(!game.GetNextAreaUnlockable(true)) {
-			if(game.Coins >= (game.stageLoader.GetUnlockCost(livingArea))) {
+			if(game.Coins >= (game.stageLoader.GetUnlockCost(nextArea))) {
 				game.ui.EnableButton("unlock_next_area", 0, false, "Shop/d2_btn_lock2");
 			} else {
 				game.ui.EnableButton("unlock_next_area", 0, false, "Shop/d2_btn_lock");
@@ -173,7 +173,7 @@ public class Carpenter : Room {
 			kirakiraEffect = new SpineInstance(0f, -360f, 0f, 0f, "ef_daiku", "ef_daiku");
 		}
 
-		string cost = string.Format("{0:n0}", (game.stageLoader.GetUnlockCost(livingArea)));
+		string cost = string.Format("{0:n0}", (game.stageLoader.GetUnlockCost(nextArea)));
 
 		if(noMore){
 			cost = unknown;
