@@ -14,11 +14,11 @@ public class StagePattern {
     if (row < 0 || row >= pattern.GetLength(0)) {
       return null;
     }
-    string[] a = new string[getRowCount()];
+    string[] cells = new string[getRowCount()];
     for (int i = 0; i < getRowCount(); i++) {
-      a[i] = pattern[row, i];
+      cells[i] = pattern[row, i];
     }
-    return a;
+    return cells;
   }
 
   /// <summary>

@@ -129,8 +129,8 @@ public class Title: Room
         this.AddInstance(0, -520, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_GROUND_1), 3);
         // Placed 256 below the stop point so it lines up with where the camera settles once the
         // dig reaches the stage.
-        Logic.Instance stage = this.AddInstance(0, this.playerStopY + Stage.CAM_OFFSET, this.game.resourceLoader.GetSprite(ResourceLoader.STAGE_BACKGROUND[this.game.CurrentArea, 0]), 100);
-        Logic.Image.SetScale(stage, 2);
+        Logic.Instance stageBackground = this.AddInstance(0, this.playerStopY + Stage.CAM_OFFSET, this.game.resourceLoader.GetSprite(ResourceLoader.STAGE_BACKGROUND[this.game.CurrentArea, 0]), 100);
+        Logic.Image.SetScale(stageBackground, 2);
         this.AddInstance(0, -361.5f, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_SAND_1), 3);
         this.AddInstance(0, -318, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_SAND_2), 6);
         this.AddInstance(0, -273, this.game.resourceLoader.GetSprite(ResourceLoader.TITLE_SAND_3), 8);
@@ -756,9 +756,9 @@ public class Title: Room
             }
             if (this.badge2 != null)
             {
-                float x = Logic.Utils.Berp(0.1f, 1, this.t * 0.1f);
-                Logic.Image.SetScale(this.badge2, x);
-                this.nextAreaReadyText.SetScale(x, x);
+                float scale = Logic.Utils.Berp(0.1f, 1, this.t * 0.1f);
+                Logic.Image.SetScale(this.badge2, scale);
+                this.nextAreaReadyText.SetScale(scale, scale);
             }
         }
 

@@ -17,7 +17,7 @@ public class FlyingHaniwa : StageObject {
     private float spd;
     private float dir;
     private float dirAdd;
-    private float dirAdd0;
+    private float dirAddEased;
     private int step;
     private int[] steps;
     private GridCell cell;
@@ -48,7 +48,7 @@ public class FlyingHaniwa : StageObject {
         } else {
             dirAdd = UnityEngine.Random.Range(6.5f, 7.5f) * Mathf.Sign(x);
         }
-        dirAdd0 = 0f;
+        dirAddEased = 0f;
         step = 0;
         steps = new int[] {40, 45};
     }
@@ -62,10 +62,10 @@ public class FlyingHaniwa : StageObject {
             spine.Move(vx, vy);
             spine.Rotate(dir - 90);
             spd = Mathf.Lerp(spd, 64f, 0.01f);
-            // dirAdd0 eases toward dirAdd, so each sign flip bends the path smoothly instead of
+            // dirAddEased eases toward dirAdd, so each sign flip bends the path smoothly instead of
             // kinking it.
-            dirAdd0 = Mathf.Lerp(dirAdd0, dirAdd, 0.1f);
-            dir += dirAdd0;
+            dirAddEased = Mathf.Lerp(dirAddEased, dirAdd, 0.1f);
+            dir += dirAddEased;
             // Counts down 40 frames, then 45, flipping turn direction each time and cycling, which
             // gives the weave.
             steps[step]--;
@@ -109,11 +109,11 @@ public class FlyingHaniwa : StageObject {
         var posY = y0;
         // The step per fixed tick is scaled so travel speed is independent of distance; zero
         // distance gives an infinite step, which is not positive, so the loop is skipped.
-        var step = speed * 100 / Position.Distance(posX, posY, x, y) * Time.fixedDeltaTime;
+        var tStep = speed * 100 / Position.Distance(posX, posY, x, y) * Time.fixedDeltaTime;
         var t = 0f;
-        if (step > 0) {
+        if (tStep > 0) {
             while (t <= 1) {
-                t += step;
+                t += tStep;
                 posX = Utils.Berp(x0, x, t);
                 posY = Utils.Berp(y0, y, t);
                 Position.Set(this, posX, posY);
