@@ -165,7 +165,7 @@ public class Skill {
         // Despite the names, this shows remaining seconds divided by 60 and clamped to 1..999, so
         // 125 s displays as 2.
         float seconds = (float)(readyDateTime - game.timeKeeper.Now).TotalSeconds;
-        int hours = Mathf.RoundToInt(Mathf.Clamp(seconds / FEVER_CHANCE, 1, 999));
+        int hours = Mathf.RoundToInt(Mathf.Clamp(seconds / 60f, 1, 999));
         button.UpdateTimeText(hours);
       }
 

@@ -260,7 +260,7 @@ public class Stage : Room
 
     this.coinsDisplayAmount = game.Coins;
 
-    this.automaticDigSpeed = GRIDHEIGHT;
+    this.automaticDigSpeed = 12;
     this.automaticDigSpeed_sideways_block = this.automaticDigSpeed;
     this.automaticDigSpeed_sideways_empty = this.automaticDigSpeed;
     if (game.saveDataManager.RouletteItemIsActive(RouletteItem.Types.AutomaticDigFaster))
@@ -985,7 +985,7 @@ public class Stage : Room
   {
     var cell = GetCell(i, j);
     if (cell.gridObject != null && cell.gridObject is Block &&
-        UnityEngine.Random.Range(0, 100f) < 60f)
+        UnityEngine.Random.Range(0, 100f) < Skill.FEVER_CHANCE)
     {
       var block = (Block)cell.gridObject;
       if (!block.HoldsHaniwa())
