@@ -8,7 +8,7 @@ public class Loading : Room {
 	private Instance testVersion;
 
 	private int currentFile;
-	private int count;
+	private int step;
 	private int wait;
 	private bool loadingFile;
 	private bool done;
@@ -16,7 +16,7 @@ public class Loading : Room {
 	public Loading(Game game) : base(game) {
 		Cam.SetPosition(0, 0);
 
-		count = 0;
+		step = 0;
 		done = false;
 
 		mainImage = null;
@@ -47,15 +47,15 @@ public class Loading : Room {
 			return;
 		}
 
-		FinishLoading();
+		LoadNextStep();
 	}
 
 	/// <summary>
-	/// Runs one loading step per frame so the screen keeps rendering between heavy loads; count
-	/// selects the step.
+	/// Runs one loading step per frame so the screen keeps rendering between heavy loads; step
+	/// selects which one runs.
 	/// </summary>
-	private void FinishLoading() {
-		switch (count) {
+	private void LoadNextStep() {
+		switch (step) {
 			case 0:
 				if(game.UserId.Equals(string.Empty)){
 					game.RegisterUser();
@@ -116,7 +116,7 @@ public class Loading : Room {
 				break;
 		}
 
-		count += 1;
+		step += 1;
 	}
 
 	public override void Destroy() {

@@ -162,11 +162,10 @@ public class Skill {
 
     if (state == States.Cooldown) {
       if (button != null) {
-        // Despite the names, this shows remaining seconds divided by 60 and clamped to 1..999, so
-        // 125 s displays as 2.
+        // Shows the remaining minutes, rounded and clamped to 1..999, so 125 s displays as 2.
         float seconds = (float)(readyDateTime - game.timeKeeper.Now).TotalSeconds;
-        int hours = Mathf.RoundToInt(Mathf.Clamp(seconds / 60f, 1, 999));
-        button.UpdateTimeText(hours);
+        int minutes = Mathf.RoundToInt(Mathf.Clamp(seconds / 60f, 1, 999));
+        button.UpdateTimeText(minutes);
       }
 
       if (cutin != null) {

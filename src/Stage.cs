@@ -981,9 +981,9 @@ public class Stage : Room
     }
   }
 
-  void BlockAddFever(int i, int j)
+  void BlockAddFever(int col, int row)
   {
-    var cell = GetCell(i, j);
+    var cell = GetCell(col, row);
     if (cell.gridObject != null && cell.gridObject is Block &&
         UnityEngine.Random.Range(0, 100f) < Skill.FEVER_CHANCE)
     {

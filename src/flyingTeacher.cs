@@ -29,7 +29,7 @@ public class FlyingTeacher : StageObject {
         teacher.SetDepth(-5, false);
         tweenWaitForFade = null;
         tweenWaitForJetAnimation = null;
-        tweenMoveDown = stage.GetMain().StartCoroutine(Berp(x, y, x, player.GetY(), 100f));
+        tweenMoveDown = stage.GetMain().StartCoroutine(MoveDown(x, y, x, player.GetY(), 100f));
         black = null;
         blackAlpha = 0f;
         jet = null;
@@ -100,7 +100,7 @@ public class FlyingTeacher : StageObject {
         }
     }
     
-    private IEnumerator Berp(float x0, float y0, float x, float y, float speed) {
+    private IEnumerator MoveDown(float x0, float y0, float x, float y, float speed) {
         var posX = x0;
         var posY = y0;
         var step = speed / Position.Distance(posX, posY, x, y) * Time.fixedDeltaTime;
