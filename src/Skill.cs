@@ -102,7 +102,7 @@ public class Skill {
         spine.SetDepth(0.05f, false);
         spine.pausable = false;
         // Switches to the looping animation after 0.1 s, once the intro has begun.
-        Coroutine c = Logic.Utils.WaitUntilAction(0.1f, () => {
+        Logic.Utils.WaitUntilAction(0.1f, () => {
           spine.Play("skill_lvup2", true);
         });
         stage.spineInstances.Add(spine);
