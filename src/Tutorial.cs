@@ -585,30 +585,30 @@ public class TutorialMessage
             {
                 // Column centres are at -width/2 + width/3 * i + width/6; for a width of 720 that
                 // gives -240, 0 and 240.
-                lightColumn = new Logic.Instance((float)View.width * -0.5f + (float)View.width / 3 * i + (float)View.width / 6, Cam.Y);
+                lightColumn = new Logic.Instance(View.width * -0.5f + View.width / 3 * i + View.width / 6, Cam.Y);
                 Image.Set(lightColumn, "white");
                 Image.SetVisible(lightColumn, false);
                 // The 128 divisor assumes a 128-pixel sprite, so each column spans one third of
                 // the view width.
-                Image.SetScale(lightColumn, ((float)View.width / 3) / 128, 12);
+                Image.SetScale(lightColumn, (View.width / 3) / 128, 12);
                 Position.SetDepth(lightColumn, depth + 1);
             }
             else
             {
                 if (darkColumn1 == null)
                 {
-                    darkColumn1 = new Logic.Instance((float)View.width * -0.5f + (float)View.width / 3 * i + (float)View.width / 6, Cam.Y);
+                    darkColumn1 = new Logic.Instance(View.width * -0.5f + View.width / 3 * i + View.width / 6, Cam.Y);
                     Image.Set(darkColumn1, "black");
                     Image.SetVisible(darkColumn1, false);
-                    Image.SetScale(darkColumn1, ((float)View.width / 3) / 128, 12);
+                    Image.SetScale(darkColumn1, (View.width / 3) / 128, 12);
                     Position.SetDepth(darkColumn1, depth + 1);
                 }
                 else
                 {
-                    darkColumn2 = new Logic.Instance((float)View.width * -0.5f + (float)View.width / 3 * i + (float)View.width / 6, Cam.Y);
+                    darkColumn2 = new Logic.Instance(View.width * -0.5f + View.width / 3 * i + View.width / 6, Cam.Y);
                     Image.Set(darkColumn2, "black");
                     Image.SetVisible(darkColumn2, false);
-                    Image.SetScale(darkColumn2, ((float)View.width / 3) / 128, 12);
+                    Image.SetScale(darkColumn2, (View.width / 3) / 128, 12);
                     Position.SetDepth(darkColumn2, depth + 1);
                 }
             }
