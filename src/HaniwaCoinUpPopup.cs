@@ -78,8 +78,8 @@ public class HaniwaCoinUpPopup : Popup {
         title = new UITextPro(game.ui, x + 65, y + 6, string.Empty, string.Empty);
         texts.Add(title);//bar2
 
-        foreach(UITextPro t in texts) {
-            t.SetDepth(depth - 2);
+        foreach(UITextPro txt in texts) {
+            txt.SetDepth(depth - 2);
         }
 
         stars = new List<Logic.Instance>();

@@ -376,8 +376,8 @@ public class UIHaniwaCutIn : UI {
 		if (rewardRoulette && didShare && game.currentRoom is Title) {
 			game.saveDataManager.saveData.rouletteReady = true;
 			game.saveDataManager.Save();
-			var t = game.currentRoom as Title;
-			t.StartRouletteLater();
+			var room = game.currentRoom as Title;
+			room.StartRouletteLater();
 		}
 	}
 }
