@@ -31,11 +31,11 @@ public class HaniwaCoinUpPopup : Popup {
     public HaniwaCoinUpPopup(Game game, int haniwaID, float x_, float y_, float x1, float y1, float x2, float y2, float depth) : base(game, x_ + x1, y_ + y1, x_ + x2, y_ + y2, depth){
         this.game = game;
         x = x_;
-        // 1334 is the full view height, so the popup starts completely off-screen.
-        startY = y_ - 1334;
+        // One full design height below, so the popup starts completely off-screen.
+        startY = y_ - Main.DESIGN_HEIGHT;
         endY = y_;
         y = startY;
-        Move(0, -1334);
+        Move(0, -Main.DESIGN_HEIGHT);
         t = 0;
 
         texts = new List<UITextPro>();
