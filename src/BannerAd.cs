@@ -36,8 +36,8 @@ public class BannerAd
         // Centres a 750x1334 design area in Logic.View and scales the design offset to screen
         // pixels. With a view 750 wide and a 1080-pixel screen, x = ceil(21/750*1080) =
         // ceil(30.24) = 31.
-        int x = Mathf.CeilToInt((((Logic.View.width-750f)/2f + XPOS)/Logic.View.width)*Screen.width);
-        int y = Mathf.CeilToInt((((Logic.View.height-1334f)/2f + YPOS)/Logic.View.height)*Screen.height);
+        int x = Mathf.CeilToInt((((Logic.View.width-Main.DESIGN_WIDTH)/2f + XPOS)/Logic.View.width)*Screen.width);
+        int y = Mathf.CeilToInt((((Logic.View.height-Main.DESIGN_HEIGHT)/2f + YPOS)/Logic.View.height)*Screen.height);
         ADGUnitySDK.Margin = new int[] { x, y, 0, 0 };
 
         ADGUnitySDK.IsIOSEasyPosition = false;

@@ -647,10 +647,10 @@ public class ResourceLoader
 		LoadSprite(CARPENTER_TASK_DONE);
 		LoadSprite(CARPENTER_TASK_DONE_COVER);
 		LoadSprite(CARPENTER_KIRAKIRA);
-		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
+		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, Game.MAX_AREAS)]);
 		// Mathf.Min keeps the index at or below 8, the last slot of KINDERGARTEN_PHOTO. For
 		// example, an area value of 9 reads slot 8.
-		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
+		LoadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, Game.MAX_AREAS)]);
 	}
 	/// <summary>
 	/// Frees the assets of both LoadDojo and LoadCarpenter in one call, so it serves whichever of
@@ -671,7 +671,7 @@ public class ResourceLoader
 		UnloadSprite(CARPENTER_TASK_DONE);
 		UnloadSprite(CARPENTER_TASK_DONE_COVER);
 		UnloadSprite(CARPENTER_KIRAKIRA);
-		UnloadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, 8)]);
+		UnloadSprite(KINDERGARTEN_PHOTO[Mathf.Min(game.CurrentArea, Game.MAX_AREAS)]);
 		UnloadSprite(CARPENTER_PHOTO_NO_MORE);
 		UnloadSprite(CARPENTER_HANIWA_NO_MORE);
 	}
@@ -737,7 +737,7 @@ public class ResourceLoader
 		UnloadSprite(RECORDS_BALLOON);
 		// Walks all 8 photo slots rather than stopping at CurrentArea. This frees every loaded
 		// photo even if the area advanced while the records screen was open.
-		for (int i = 1; i <= 8; i++)
+		for (int i = 1; i <= Game.MAX_AREAS; i++)
 		{
 			UnloadSprite(KINDERGARTEN_PHOTO[i]);
 		}

@@ -61,11 +61,11 @@ public class SpineInstance {
   public float X {
     // Reverses SetPosition: divide by the 0.01 scale, then drop the offset, giving back the x that
     // was passed in.
-    get { return animation.transform.position.x / 0.01f - xOffset; }
+    get { return animation.transform.position.x / Logic.Position.SCALE - xOffset; }
   }
 
   public float Y {
-    get { return animation.transform.position.y / 0.01f - yOffset; }
+    get { return animation.transform.position.y / Logic.Position.SCALE - yOffset; }
   }
 
   /// <summary>
@@ -120,7 +120,7 @@ public class SpineInstance {
   }
 
   public void SetPosition(float x, float y) {
-    animation.transform.position = new Vector3((x + xOffset) * 0.01f, (y + yOffset) * 0.01f, depth);
+    animation.transform.position = new Vector3((x + xOffset) * Logic.Position.SCALE, (y + yOffset) * Logic.Position.SCALE, depth);
   }
 
   /// <summary>
@@ -153,7 +153,7 @@ public class SpineInstance {
   }
 
   public void Move(float x, float y) {
-    animation.transform.position = new Vector3(animation.transform.position.x + x * 0.01f, animation.transform.position.y + y * 0.01f, depth);
+    animation.transform.position = new Vector3(animation.transform.position.x + x * Logic.Position.SCALE, animation.transform.position.y + y * Logic.Position.SCALE, depth);
   }
 
   public void Rotate(float angle) {
