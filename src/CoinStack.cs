@@ -18,7 +18,7 @@ public class CoinStack : VampListener {
   private float haniwaVY;
   private float gravity;
   private float buttonScale;
-  private float b;
+  private float tweenTime;
   private bool buttonEnabled;
   private bool finishing;
   private bool showVideo;
@@ -54,7 +54,7 @@ public class CoinStack : VampListener {
     button = null;
     buttonFlashing = null;
     buttonScale = 0.1f;
-    b = 0;
+    tweenTime = 0;
     buttonEnabled = true;
     coinBubble = null;
     coinBubbleKiraKira = null;
@@ -99,7 +99,7 @@ public class CoinStack : VampListener {
             Image.Set(coinBubbleKiraKira, game.resourceLoader.GetSprite(ResourceLoader.COINSTACK_KIRAKIRA_1), game.resourceLoader.GetSprite(ResourceLoader.COINSTACK_KIRAKIRA_2));
             coinBubbleKiraKira.imageSpeed = 0.1f;
             Image.SetScale(coinBubbleKiraKira, buttonScale);
-            b = 0;
+            tweenTime = 0;
             game.ui.SetActive(true);
 
             // The reward is granted and saved when the bubble appears, not when the video
@@ -131,13 +131,13 @@ public class CoinStack : VampListener {
     }
 
     if (button != null) {
-      b += 0.2f;
-      buttonScale = Utils.Berp(0, 1, b);
+      tweenTime += 0.2f;
+      buttonScale = Utils.Berp(0, 1, tweenTime);
       Image.SetScale(button, buttonScale);
       Image.SetScale(buttonFlashing, buttonScale);
       // Input is ignored while a sub UI such as the error popup is open.
       if (buttonEnabled && game.ui.sub == null) {
-        Image.SetAlpha(buttonFlashing, 0.5f + Mathf.Sin(b) * 0.5f);
+        Image.SetAlpha(buttonFlashing, 0.5f + Mathf.Sin(tweenTime) * 0.5f);
         if (Input.GetMouseButton(0)) {
           Image.SetAlpha(buttonFlashing, 0);
         }
@@ -178,10 +178,10 @@ public class CoinStack : VampListener {
     }
 
     if (coinBubble != null) {
-      b += 0.2f;
-      // The bubble shows for about 80 frames (b climbs by 0.2 each frame up to 16), then shrinks
-      // and removes itself.
-      if (b > 16) {
+      tweenTime += 0.2f;
+      // The bubble shows for about 80 frames (tweenTime climbs by 0.2 each frame up to 16), then
+      // shrinks and removes itself.
+      if (tweenTime > 16) {
         if (coin != null) {
           coin.Destroy();
         }
@@ -198,7 +198,7 @@ public class CoinStack : VampListener {
           return;
         }
       } else {
-        buttonScale = Utils.Berp(0, 1, b);
+        buttonScale = Utils.Berp(0, 1, tweenTime);
       }
       Image.SetScale(coinBubble, buttonScale);
       Image.SetScale(coinBubbleKiraKira, buttonScale);

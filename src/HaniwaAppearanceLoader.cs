@@ -58,11 +58,11 @@ public class HaniwaAppearanceLoader : Loader
         var stratum = area.strata[stratumIndex];
         var result  = new List<int>();
 
-        foreach (var value in stratum.haniwas)
+        foreach (var haniwa in stratum.haniwas)
         {
-            if (value.weight > 0)
+            if (haniwa.weight > 0)
             {
-                result.Add(value.id);
+                result.Add(haniwa.id);
             }
         }
 
@@ -99,11 +99,11 @@ public class HaniwaAppearanceLoader : Loader
         var stratum = area.strata[stratumIndex];
         var result  = new List<float>();
 
-        foreach (var value in stratum.haniwas)
+        foreach (var haniwa in stratum.haniwas)
         {
-            if (value.weight > 0)
+            if (haniwa.weight > 0)
             {
-                result.Add(value.weight);
+                result.Add(haniwa.weight);
             }
         }
 
@@ -128,17 +128,17 @@ public class HaniwaAppearanceLoader : Loader
                 int reward;
                 int rewardMax = 0;
 
-                foreach (var value in stratum.haniwas)
+                foreach (var haniwa in stratum.haniwas)
                 {
-                    if (value.weight > 0)
+                    if (haniwa.weight > 0)
                     {
-                        reward = game.haniwaLoader.GetHaniwaReward(value.id, 0);
+                        reward = game.haniwaLoader.GetHaniwaReward(haniwa.id, 0);
                         // Uses >=, so on a tie the later entry wins. If no entry has a positive
                         // weight, the first entry's id is returned.
                         if (reward >= rewardMax)
                         {
                             rewardMax = reward;
-                            idMax     = value.id;
+                            idMax     = haniwa.id;
                         }
                     }
                 }

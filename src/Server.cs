@@ -44,11 +44,11 @@ public class Server {
         WWW request = new WWW (URL, null, headers);
         game.main.StartCoroutine(GetTime_(request, action: action));
     }
-    private IEnumerator GetTime_(WWW r, Action action) {
-        yield return r;
+    private IEnumerator GetTime_(WWW request, Action action) {
+        yield return request;
 
-        Debug.Log("Server Time json: " + r.text);
-        Server.TimeObject timeObj = JsonUtility.FromJson<TimeObject>(r.text);
+        Debug.Log("Server Time json: " + request.text);
+        Server.TimeObject timeObj = JsonUtility.FromJson<TimeObject>(request.text);
         if (timeObj != null && timeObj.statusCode == 200) {
             // Keeps "yyyy-MM-dd HH:mm" by dropping seconds and anything after, so the time can lag
             // by up to 59 seconds.
