@@ -226,8 +226,8 @@ public class CoinStack : VampListener {
         }
       } else {
         videoWaitCount++;
-        // After 900 frames, roughly 15 s at 60 fps, with no video ready, the flow gives up and
-        // shows the error popup.
+        // After 900 frames, roughly 30 s at 30 updates a second, with no video ready, the flow
+        // gives up and shows the error popup.
         if (videoWaitCount > 900) {
           StopSpinner();
           showVideo = false;
