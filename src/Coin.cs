@@ -7,12 +7,12 @@ public class Coin : StageObject
 	public Coin(Stage stage, float x, float y) : base(stage, x, y)
 	{
 		// LoadSprites must run first, or indexing the eight frames fails.
-		Logic.Image.Set((Logic.Instance)this, new Logic.SpriteResource[]{sprites[0], sprites[1], sprites[2], sprites[3], sprites[4], sprites[5], sprites[6], sprites[7]});
+		Logic.Image.Set(this, new Logic.SpriteResource[]{sprites[0], sprites[1], sprites[2], sprites[3], sprites[4], sprites[5], sprites[6], sprites[7]});
 		
 		Logic.Position.SetDepth(this, -6);
 		
 		// A random start frame keeps coins from a burst out of sync.
-		imageIndex = Random.Range(0f, (float)sprites.Count);
+		imageIndex = Random.Range(0f, sprites.Count);
 
 		imageSpeed = Random.Range(0.25f, 1);
 

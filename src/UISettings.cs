@@ -38,7 +38,7 @@ public class UISettings : UI {
 		startLanguage = language;
 		prevLanguage = -1;
 		// Highest valid language index, used for wrap-around when cycling languages.
-		maxLanguage = (int)(Enum.GetNames(typeof(Game.LanguageCodes)).Length - 1);
+		maxLanguage = Enum.GetNames(typeof(Game.LanguageCodes)).Length - 1;
 		//texts
 		textLang = new UITextPro(this, 0, 216, string.Empty, string.Empty);
 		textLang2 = new UITextPro(this, 0, 184, string.Empty, string.Empty, (int)game.deviceLanguage);
