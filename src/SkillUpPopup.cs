@@ -31,10 +31,10 @@ public class SkillUpPopup : Popup {
         this.game = game;
         this.skillNum = skillNum;
         x = x_;
-        startY = y_ - 1334;
+        startY = y_ - Main.DESIGN_HEIGHT;
         endY = y_;
         y = startY;
-        Move(0, -1334);
+        Move(0, -Main.DESIGN_HEIGHT);
         t = 0;
 
         texts = new List<UITextPro>();

@@ -694,12 +694,12 @@ public class UI {
 		break;
 		case "debug_levelup":
 			// Player level is kept between 1 and 999.
-			game.PlayerLevel = Mathf.Clamp(game.PlayerLevel + param, 1, 999);
+			game.PlayerLevel = Mathf.Clamp(game.PlayerLevel + param, 1, Game.MAX_PLAYER_LEVEL);
 			UpdateText("playerlevel", game.textLoader.Get("level_abbreviation") + game.PlayerLevel + " !!");
 			break;
 		case "debug_gradeup":
 			// Area is kept between 1 and 8.
-			game.CurrentArea = Mathf.Clamp(game.CurrentArea + param, 1, 8);
+			game.CurrentArea = Mathf.Clamp(game.CurrentArea + param, 1, Game.MAX_AREAS);
 			UpdateText("grade", "現在エリア　" + game.CurrentArea);
 			break;
 		}
