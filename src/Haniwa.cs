@@ -51,9 +51,9 @@ public class Haniwa : GridObject
         }
         // The number of coin sprites grows with the logarithm of the reward, so large rewards
         // don't flood the screen, and there is never fewer than one coin.
-        int         coin = Mathf.Max(1, 1 + Mathf.FloorToInt(Mathf.Log(reward / game.overallSettingsLoader.settings.coinCoefficient) * game.overallSettingsLoader.settings.coinStepValue));
+        int         coinCount = Mathf.Max(1, 1 + Mathf.FloorToInt(Mathf.Log(reward / game.overallSettingsLoader.settings.coinCoefficient) * game.overallSettingsLoader.settings.coinStepValue));
         game.saveDataManager.IncreaseCoins(reward);
-        stage.SpawnCoins(coin, currentCell);
+        stage.SpawnCoins(coinCount, currentCell);
         // The pickup effect reuses this figurine's position and sprite, so it has to run before
         // Destroy releases the instance.
         stage.SpawnHaniwa(instance.X, instance.Y, sprites[id], currentCell);

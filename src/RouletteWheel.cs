@@ -13,7 +13,7 @@ public class RouletteWheel : VampListener
 	/// Static so it survives recreating the wheel; once set, the result screen loads the
 	/// second-spin layout.
 	/// </summary>
-	private static bool WATCHED_VIDEO = false;
+	private static bool watchedVideo = false;
 
 	public float baseDepth = -60.0f;
 	
@@ -252,25 +252,25 @@ public class RouletteWheel : VampListener
 				Logic.Image.SetScale(todaysItem, 0.1f);
 				instances.Add(todaysItem);
 				
-				UITextPro t1;
-				t1 = new UITextPro(game.ui, 0.0f, Y + 112.0f, string.Empty, game.textLoader.Get("roulette_item_name_" + RouletteItem.names[id]));
-				t1.SetFont("regular");
-				t1.SetDepth(baseDepth - 4.0f);
-				t1.SetSize(UITextPro.fontSizes.Large);
-				texts.Add(t1);
+				UITextPro txt;
+				txt = new UITextPro(game.ui, 0.0f, Y + 112.0f, string.Empty, game.textLoader.Get("roulette_item_name_" + RouletteItem.names[id]));
+				txt.SetFont("regular");
+				txt.SetDepth(baseDepth - 4.0f);
+				txt.SetSize(UITextPro.fontSizes.Large);
+				texts.Add(txt);
 				string desc = game.textLoader.Get("roulette_item_description_" + RouletteItem.names[id]);
 				
-				t1 = new UITextPro(game.ui, 50.0f, Y - 144.0f, string.Empty, desc);
-				t1.SetFont("regular");
-				t1.SetDepth(baseDepth - 4.0f);
-				t1.SetWrapping(true, 1.25f, TextAlignmentOptions.Left);
-				texts.Add(t1);
+				txt = new UITextPro(game.ui, 50.0f, Y - 144.0f, string.Empty, desc);
+				txt.SetFont("regular");
+				txt.SetDepth(baseDepth - 4.0f);
+				txt.SetWrapping(true, 1.25f, TextAlignmentOptions.Left);
+				texts.Add(txt);
 				
 				if (ItemIsCoinBonus(id))
 				{
 					// A coin description carries a %1 placeholder filled with the reward,
 					// formatted with thousands separators.
-					t1.SetText(desc.Replace("%1", string.Format("{0:n0}", reward)));
+					txt.SetText(desc.Replace("%1", string.Format("{0:n0}", reward)));
 				}
 				
 				starTween = Logic.Utils.WaitUntilAction(0.5f, () =>
@@ -284,7 +284,7 @@ public class RouletteWheel : VampListener
 				{
 				starAnim.Play("star_roulette2", true, 0.0f);
 				
-				if (WATCHED_VIDEO || !loginBonus)
+				if (watchedVideo || !loginBonus)
 				{
 					game.ui.Load("ui_roulette_2nd", true);
 				}
@@ -422,7 +422,7 @@ public class RouletteWheel : VampListener
 	public override void DidComplete()
 	{
 		// Completing the video grants another spin by marking the roulette ready.
-		WATCHED_VIDEO = true;
+		watchedVideo = true;
 		game.saveDataManager.saveData.rouletteReady = true;
 		game.saveDataManager.Save();
 	}

@@ -61,25 +61,25 @@ public class SkillUpPopup : Popup {
             desc_key = "skill_up_description_" + skillNum.ToString();
         }
 
-        UITextPro title = new UITextPro(game.ui, x, y + 184, string.Empty, game.textLoader.Get(title_key));
-        title.SetSize(UITextPro.fontSizes.Large);
-        texts.Add(title);
+        UITextPro text = new UITextPro(game.ui, x, y + 184, string.Empty, game.textLoader.Get(title_key));
+        text.SetSize(UITextPro.fontSizes.Large);
+        texts.Add(text);
 
-        title = new UITextPro(game.ui, x - 35, y + 85, string.Empty, game.textLoader.Get("skill_name_" + skillNum.ToString()));
-        title.SetFont("regular");
-        title.Align("left");
-        texts.Add(title);
+        text = new UITextPro(game.ui, x - 35, y + 85, string.Empty, game.textLoader.Get("skill_name_" + skillNum.ToString()));
+        text.SetFont("regular");
+        text.Align("left");
+        texts.Add(text);
 
         // The description sits 118 units below the skill name row and wraps from the top left.
-        title = new UITextPro(game.ui, x - 35 + 128, y + 42 -118, string.Empty, game.textLoader.Get(desc_key));
-        title.SetFont("regular");
-        title.Align("left");
-        title.SetColor(Color.black);
-        title.SetWrapping(true, 1.0f, TMPro.TextAlignmentOptions.TopLeft);
-        texts.Add(title);
+        text = new UITextPro(game.ui, x - 35 + 128, y + 42 -118, string.Empty, game.textLoader.Get(desc_key));
+        text.SetFont("regular");
+        text.Align("left");
+        text.SetColor(Color.black);
+        text.SetWrapping(true, 1.0f, TMPro.TextAlignmentOptions.TopLeft);
+        texts.Add(text);
 
-        foreach (UITextPro t in texts) {
-            t.SetDepth(depth - 2);
+        foreach (UITextPro txt in texts) {
+            txt.SetDepth(depth - 2);
         }
 
         black = new Logic.Instance(0, 0);

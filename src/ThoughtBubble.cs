@@ -41,10 +41,10 @@ public class ThoughtBubble : Logic.Instance
 		// Placeholders are replaced one at a time, so each occurrence gets its own random word.
 		string str = game.textLoader.GetRandom("teacher_msg");
 		
-		foreach (string a in wordCategories)
+		foreach (string category in wordCategories)
 		{
 			// With no haniwa collected yet, [haniwa] takes a word from the haniwa word list below.
-			if (a.Equals("haniwa") && game.saveDataManager.saveData.haniwaCollected.Count > 0)
+			if (category.Equals("haniwa") && game.saveDataManager.saveData.haniwaCollected.Count > 0)
 			{
 				int count = game.saveDataManager.saveData.haniwaCollected.Count;
 
@@ -57,9 +57,9 @@ public class ThoughtBubble : Logic.Instance
 				continue;
 			}
 			
-			while (str.Contains("[" + a + "]"))
+			while (str.Contains("[" + category + "]"))
 			{
-				str = Logic.Utils.ReplaceFirst(str, "[" + a + "]", game.textLoader.GetRandom(a));
+				str = Logic.Utils.ReplaceFirst(str, "[" + category + "]", game.textLoader.GetRandom(category));
 			}
 		}
 		
