@@ -336,7 +336,7 @@ public class RouletteWheel : VampListener
 			{
 				videoWaitCount++;
 
-				// Gives up after 900 frames without an ad, about 15 s at 60 fps, and shows an
+				// Gives up after 900 frames without an ad, about 30 s at 30 fps, and shows an
 				// error popup unless one is already open.
 				if (videoWaitCount > 900)
 				{
