@@ -215,8 +215,8 @@ public class Dojo : Room {
 		game.ui.UpdateText("coins", string.Format("{0:n0}", game.Coins));
 		game.ui.UpdateText("playerlevel", game.textLoader.Get("level_abbreviation") + game.PlayerLevel.ToString());
 
-		int leveldifference = 1000;
-		int description = 1;
+		int nextBonusLevel = 1000;
+		int bonusHaniwaId = 1;
 
 		string text = string.Empty;
 
@@ -228,8 +228,8 @@ public class Dojo : Room {
 			for(int j = 0; j < unlockLevels.Count; j++) {
 				// A skill level counts only if the player is below it and the skill has not
 				// already reached that step.
-				if (game.PlayerLevel < unlockLevels[j] && game.saveDataManager.saveData.skillLevels[i] <= j && unlockLevels[j] < leveldifference) {
-					leveldifference = unlockLevels[j];
+				if (game.PlayerLevel < unlockLevels[j] && game.saveDataManager.saveData.skillLevels[i] <= j && unlockLevels[j] < nextBonusLevel) {
+					nextBonusLevel = unlockLevels[j];
 
 					if(j == 0) {
 						text = "skill_unlocked";
@@ -246,31 +246,31 @@ public class Dojo : Room {
 			List<int> levels = game.haniwaLoader.GetHaniwaCoinUpLevels(haniwaIds[i]);
 
 			for(int j = 0; j < levels.Count; j++) {
-				if(game.PlayerLevel < levels[j] && levels[j] < leveldifference) {
-					leveldifference = levels[j];
+				if(game.PlayerLevel < levels[j] && levels[j] < nextBonusLevel) {
+					nextBonusLevel = levels[j];
 					text = "next_bonus_description_haniwa";
-					description = haniwaIds[i];
+					bonusHaniwaId = haniwaIds[i];
 				}
 			}
 		}
 
-		if(leveldifference > 999) {
+		if(nextBonusLevel > 999) {
 			game.ui.UpdateText("next_playerlevel", string.Empty);
 			game.ui.UpdateText("description", game.textLoader.Get("dojo_no_more_bonus"), "regular");
 
 			if(levelBase != null)
 				levelBase.Destroy();
 		} else {
-			game.ui.UpdateText("next_playerlevel", game.textLoader.Get("level_abbreviation") + leveldifference.ToString());
+			game.ui.UpdateText("next_playerlevel", game.textLoader.Get("level_abbreviation") + nextBonusLevel.ToString());
 
-			string playerName = game.textLoader.Get("reference_unknown");
+			string haniwaName = game.textLoader.Get("reference_unknown");
 
 			// The haniwa name is shown only once one has been collected.
-			if(game.saveDataManager.HaniwaCollected(description) > 0) {
-				playerName = game.textLoader.Get("haniwa_name_" + game.haniwaLoader.GetHaniwaName(description));
+			if(game.saveDataManager.HaniwaCollected(bonusHaniwaId) > 0) {
+				haniwaName = game.textLoader.Get("haniwa_name_" + game.haniwaLoader.GetHaniwaName(bonusHaniwaId));
 			}
 
-			game.ui.UpdateText("description", game.textLoader.Get(text).Replace("%1", playerName), "regular");
+			game.ui.UpdateText("description", game.textLoader.Get(text).Replace("%1", haniwaName), "regular");
 
 			if(levelBase == null) {
 				levelBase = new Instance(-74, 210);

@@ -14,7 +14,7 @@ public class GridRow {
 
 	float rand;
 	int k;
-	int hardness_;
+	int cellHardness;
 	bool placeHaniwa;
 	bool haniwaRare;
 
@@ -54,7 +54,7 @@ public class GridRow {
 			for(int i = 0; i < 5; i++) {
 				cells[i] = new GridCell(game, this, i, index, stage.stratum);
 
-				this.hardness_ = 0;
+				this.cellHardness = 0;
 				this.placeHaniwa = false;
 				this.haniwaRare = false;
 
@@ -70,14 +70,14 @@ public class GridRow {
 						k++;
 						l += weights[k];
 					}
-					hardness_ = this.hardness[k];
+					cellHardness = this.hardness[k];
 
 					placeHaniwa = UnityEngine.Random.Range(0f, 1f) < stage.haniwaWeight;
 				}
 
 				// Empty cells get no block, so a haniwa rolled for one is dropped.
-				if (this.hardness_ > 0) {
-					Block block = (Block) cells[i].PlaceBlock(stage, this.hardness_);
+				if (this.cellHardness > 0) {
+					Block block = (Block) cells[i].PlaceBlock(stage, this.cellHardness);
 
 					if(placeHaniwa) {
 						block.SetHaniwa(haniwaRare);
@@ -99,12 +99,12 @@ public class GridRow {
 		hardness[3] = 3;
 
 		for (int i = 0; i < 5; i++) {
-			hardness_ = 0;
+			cellHardness = 0;
 			placeHaniwa = false;
 			haniwaRare = false;
 			UsePattern(pattern, i, 0);
-			if (hardness_ > 0) {
-				Block block = (Block) cells[i].PlaceBlock(stage, hardness_);
+			if (cellHardness > 0) {
+				Block block = (Block) cells[i].PlaceBlock(stage, cellHardness);
 
 				if(placeHaniwa) {
 					block.SetHaniwa(haniwaRare);
@@ -121,15 +121,15 @@ public class GridRow {
 	public void UsePattern(string[] pattern, int i, int patternPos) {
 		switch (pattern[i - patternPos]) {
 			case "s": {
-				hardness_ = hardness[1];
+				cellHardness = hardness[1];
 				break;
 			}
 			case "n": {
-				hardness_ = hardness[Logic.Utils.PickOne(1, 1, 2)];
+				cellHardness = hardness[Logic.Utils.PickOne(1, 1, 2)];
 				break;
 			}
 			case "b": {
-				hardness_ = Mathf.Min(hardness[3] + 1, Block.HARDNESS_MAX);
+				cellHardness = Mathf.Min(hardness[3] + 1, Block.HARDNESS_MAX);
 				break;
 			}
 			case "H": {
@@ -139,7 +139,7 @@ public class GridRow {
 				goto case "h";
 			}
 			case "h": {
-				hardness_ = hardness[1];
+				cellHardness = hardness[1];
 				placeHaniwa = true;
 				break;
 			}

@@ -270,17 +270,17 @@ public class Player : GridObject
                             }
                             float xx = stage.GetX(cell.col);
                             float yy = stage.GetY(cell.row);
-                            float vec = System.Math.Sign(xx - instance.X);
+                            float side = System.Math.Sign(xx - instance.X);
                             // Directly above or below the player, the sign is 0, so a side is
                             // chosen at random so the effect still faces one way.
-                            if (vec == 0)
+                            if (side == 0)
                             {
-                                vec = Utils.PickOne(1f, -1f);
+                                side = Utils.PickOne(1f, -1f);
                             }
 
-                            var shovel = new SpineInstance(xx - (vec * 150 * 0.5f), yy + UnityEngine.Random.Range(-200 * 0.3f, 200 * 0.3f), 0, 0, "skill_magnet", "skill_magnet", false);
+                            var shovel = new SpineInstance(xx - (side * 150 * 0.5f), yy + UnityEngine.Random.Range(-200 * 0.3f, 200 * 0.3f), 0, 0, "skill_magnet", "skill_magnet", false);
                             shovel.SetDepth(-2);
-                            shovel.SetScale(vec, 1);
+                            shovel.SetScale(side, 1);
                             shovel.SetTimer(1);
                             stage.spineInstances.Add(shovel);
                             block.shovel = shovel;
@@ -404,18 +404,18 @@ public class Player : GridObject
     /// evenly around a random starting angle and then shuffled, so the order they are hidden in is
     /// mixed.
     /// </summary>
-    public void UseTelekinesis(int level = 0)
+    public void UseTelekinesis(int skillLevel = 0)
     {
-        telekinesisLevel = level;
+        telekinesisLevel = skillLevel;
         if (telekinesisLevel > 0)
         {
             int shovelCount = 2 + telekinesisLevel;
 
-            var rand = Random.Range(0f, 360f);
+            var startAngle = Random.Range(0f, 360f);
             for(int i = 0; i < shovelCount; i++)
             {
                 var shovel = new SpineInstance(spine.X, spine.Y, 0, 0, "skill_magnet_idle", "skill_magnet", true);
-                shovel.Rotate(rand + 360f / shovelCount * i);
+                shovel.Rotate(startAngle + 360f / shovelCount * i);
                 shovel.SetDepth(-2);
                 shovels.Add(shovel);
             }

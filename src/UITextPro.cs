@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 
 /// <summary>
-/// TextMeshPro text on its own GameObject, gameObj2. The base element tracks position and hit rect,
+/// TextMeshPro text on its own GameObject, textObject. The base element tracks position and hit rect,
 /// and the text object moves with it.
 /// </summary>
 public class UITextPro : UIElement {
@@ -11,7 +11,7 @@ public class UITextPro : UIElement {
 	/// </summary>
 	public enum fontSizes { Small=20, Medium=25, Large=36 }
 	public string tag, textId;
-	private GameObject gameObj2;
+	private GameObject textObject;
 	private TextMeshPro textMesh;
 	private string fontWeight = "thick";
 	private bool outline = false;
@@ -23,12 +23,12 @@ public class UITextPro : UIElement {
 		textId = string.Empty;
 		languageOverride = forceLanguage;
 
-		gameObj2 = new GameObject("Text");
-		gameObj2.transform.parent = Main.objectContainer.transform;
+		textObject = new GameObject("Text");
+		textObject.transform.parent = Main.objectContainer.transform;
 		// Pixels to world units.
-		gameObj2.transform.position = new Vector3(x*0.01f, y*0.01f, ui.defaultDepth-9);
-		textMesh = gameObj2.AddComponent<TextMeshPro>();
-		RectTransform rt = gameObj2.GetComponent<RectTransform>();
+		textObject.transform.position = new Vector3(x*0.01f, y*0.01f, ui.defaultDepth-9);
+		textMesh = textObject.AddComponent<TextMeshPro>();
+		RectTransform rt = textObject.GetComponent<RectTransform>();
 		rt.sizeDelta = new Vector2(1, 1);
 
 		int lang = (int)ui.language;
@@ -56,7 +56,7 @@ public class UITextPro : UIElement {
 
 	public override void Update() {
 		// Copies the element's position and keeps the text's own z.
-		gameObj2.transform.position = new Vector3(spriteRenderer.transform.position.x, spriteRenderer.transform.position.y, gameObj2.transform.position.z);
+		textObject.transform.position = new Vector3(spriteRenderer.transform.position.x, spriteRenderer.transform.position.y, textObject.transform.position.z);
 	}
 
 	public void SetText(string text) {
@@ -91,7 +91,7 @@ public class UITextPro : UIElement {
 			// Wrapped text shifts 50 pixels left. The box is rect size / 25 * size, so a 64-pixel
 			// rect with size 50 gives 128.
 			Move(-50, 0);
-			RectTransform rt = gameObj2.GetComponent<RectTransform>();
+			RectTransform rt = textObject.GetComponent<RectTransform>();
 			rt.sizeDelta = new Vector2(rect.size.x / 25 * size, rect.size.y / 25 * size);
 			textMesh.alignment = align;
 		}
@@ -135,7 +135,7 @@ public class UITextPro : UIElement {
 	public override void Move(float x, float y) {
 		base.Move(x, y);
 		// Every move also resets z to depth.
-		gameObj2.transform.position = new Vector3(gameObj2.transform.position.x + x*0.01f, gameObj2.transform.position.y + y*0.01f, depth);
+		textObject.transform.position = new Vector3(textObject.transform.position.x + x*0.01f, textObject.transform.position.y + y*0.01f, depth);
 	}
 
 	public void SetDepth(float depth) {
@@ -145,11 +145,11 @@ public class UITextPro : UIElement {
 	}
 
 	public void SetPosition(float x, float y) {
-		gameObj2.transform.position = new Vector3(x, y, depth);
+		textObject.transform.position = new Vector3(x, y, depth);
 	}
 
 	public void SetScale(float scaleX, float scaleY) {
-		gameObj2.transform.localScale = new Vector3(scaleX, scaleY);
+		textObject.transform.localScale = new Vector3(scaleX, scaleY);
 	}
 
 	// Size this text object to fit a width
@@ -169,7 +169,7 @@ public class UITextPro : UIElement {
 	}
 
 	public void SetAngle(float angle) {
-		gameObj2.transform.rotation = Quaternion.AngleAxis(angle, gameObj2.transform.forward);
+		textObject.transform.rotation = Quaternion.AngleAxis(angle, textObject.transform.forward);
 	}
 
 	public float GetWidth() {
@@ -187,7 +187,7 @@ public class UITextPro : UIElement {
 
 	public override void Destroy() {
 		base.Destroy();
-		Object.Destroy(gameObj2);
+		Object.Destroy(textObject);
 		ui.RemoveUpdateElement(this);
 	}
 }
