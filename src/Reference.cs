@@ -96,7 +96,7 @@ public class Reference : Room {
 		List<ScrollViewItem> items = scrollView.GetItems();
 		// Rows are rounded up for an odd count: 7 figures give ceil(3.5) = 4 rows, 4 * 92 + 48 =
 		// 416.
-		scrollView.listHeight = Mathf.Ceil((float)items.Count / 2.0f) * ySpacing + 48;
+		scrollView.listHeight = Mathf.Ceil(items.Count / 2.0f) * ySpacing + 48;
 		scrollView.Update();
 		DeselectHaniwaButtons();
         
@@ -113,7 +113,7 @@ public class Reference : Room {
         
         // Floored, so the text reads 100% only when every figure is open; 2 of 3 shows 66%. An
         // empty list divides by zero.
-        int amountPercent = Mathf.FloorToInt((float)numFound / (float)items.Count * 100f);
+        int amountPercent = Mathf.FloorToInt((float)numFound / items.Count * 100f);
         completionText = new UITextPro(
             game.ui, 
             0, 50,

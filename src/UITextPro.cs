@@ -46,9 +46,9 @@ public class UITextPro : UIElement {
 		// Default spacing is -14; Korean and Chinese use 10 and 7.
 		textMesh.lineSpacing = -14;
 		switch ((Game.LanguageCodes)lang) {
-			case Game.LanguageCodes.Korean: textMesh.lineSpacing = (int)10; break;
+			case Game.LanguageCodes.Korean: textMesh.lineSpacing = 10; break;
 			case Game.LanguageCodes.TraditionalChinese:
-			case Game.LanguageCodes.SimplifiedChinese: textMesh.lineSpacing = (int)7; break;
+			case Game.LanguageCodes.SimplifiedChinese: textMesh.lineSpacing = 7; break;
 		}
 
 		SetText(text);

@@ -92,7 +92,7 @@ namespace Logic {
 		  float distance = -1;
 		  Instance nearestInstance = null;
 		  foreach(Instance inst2 in Instance.allInstances) {
-			if ((object)inst2 is T && inst2 != inst) {
+			if (inst2 is T && inst2 != inst) {
 		      float tempDistance;
 		      float x = inst.X + xOffset;
 		      float y = inst.Y + yOffset;
