@@ -126,8 +126,7 @@ public class Reference : Room {
         
 		game.ui.Load ("ui_reference", true);
         
-        UITextPro textElement = game.ui.GetTextElement ("title");
-        textElement.SetFont ("regular");
+        game.ui.GetTextElement ("title").SetFont ("regular");
 	}
 	
 	override public void Update () {

@@ -10,8 +10,7 @@ public class Logo : StageObject {
     private float scale;
     
     public Logo(Game game, Stage stage, float x, float y) : base(stage, x, y) {
-        SpriteResource sprite = game.resourceLoader.GetSprite(ResourceLoader.LOGO[(int)game.language]);
-        Image.Set(this, sprite);
+        Image.Set(this, game.resourceLoader.GetSprite(ResourceLoader.LOGO[(int)game.language]));
         Position.SetDepth(this, -20);
         alpha = 1f;
         scale = 1f;
