@@ -180,10 +180,10 @@ public class Block : GridObject {
 
 	IEnumerator Shake(Instance inst, float x0, float y0, float x, float y, float speed) {
 		Transform tr = inst.gameObj.transform;
-		x0 *= 0.01f;
-		y0 *= 0.01f;
-		x *= 0.01f;
-		y *= 0.01f;
+		x0 *= Position.SCALE;
+		y0 *= Position.SCALE;
+		x *= Position.SCALE;
+		y *= Position.SCALE;
 		float posX = x0;
 		float posY = y0;
 

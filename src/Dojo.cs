@@ -284,7 +284,7 @@ public class Dojo : Room {
 
 		// Level 999 is the cap, so the single level-up is disabled there and the 10-level button
 		// from 989 upward, where ten more would pass 999.
-		if(game.Coins < cost || game.PlayerLevel >= 999)
+		if(game.Coins < cost || game.PlayerLevel >= Game.MAX_PLAYER_LEVEL)
 			game.ui.EnableButton("level_up", 1, false, "Shop/d_btn_1up3");
 
 		if(game.PlayerLevel >= 989)

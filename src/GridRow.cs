@@ -23,7 +23,7 @@ public class GridRow {
 		this.stage = stage;
 
 		this.index = index;
-		this.cells = new GridCell[5];
+		this.cells = new GridCell[Stage.GRIDWIDTH];
 
 		// Hardness slots: 0 is empty space, then stratum, stratum+1 and stratum+2.
 		if(stage.stratum > 0) {
@@ -51,7 +51,7 @@ public class GridRow {
 				totalWeight += weights[i];
 			}
 
-			for(int i = 0; i < 5; i++) {
+			for(int i = 0; i < Stage.GRIDWIDTH; i++) {
 				cells[i] = new GridCell(game, this, i, index, stage.stratum);
 
 				this.cellHardness = 0;
@@ -85,7 +85,7 @@ public class GridRow {
 				}
 			}
 		} else {
-			for(int i = 0; i < 5; i++) {
+			for(int i = 0; i < Stage.GRIDWIDTH; i++) {
 				cells[i] = new GridCell(game, this, i, index, stage.stratum);
 			}
 		}
@@ -98,7 +98,7 @@ public class GridRow {
 		hardness[2] = 2;
 		hardness[3] = 3;
 
-		for (int i = 0; i < 5; i++) {
+		for (int i = 0; i < Stage.GRIDWIDTH; i++) {
 			cellHardness = 0;
 			placeHaniwa = false;
 			haniwaRare = false;
@@ -154,7 +154,7 @@ public class GridRow {
 	}
 
 	public void Destroy() {
-		for(int i = 0; i < 5; i++) {
+		for(int i = 0; i < Stage.GRIDWIDTH; i++) {
 			cells[i].Destroy();
 		}
 	}

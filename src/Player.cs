@@ -184,7 +184,7 @@ public class Player : GridObject
         if (nextCell != null && !(nextCell.gridObject is Block))
         {
             SetCell(nextCell);
-            nextY     -= 200;
+            nextY     -= Stage.CELLHEIGHT;
             stage.ScrollGrid();
             state      = State.Falling;
             gravity    = gravity0;
@@ -278,7 +278,7 @@ public class Player : GridObject
                                 side = Utils.PickOne(1f, -1f);
                             }
 
-                            var shovel = new SpineInstance(xx - (side * 150 * 0.5f), yy + UnityEngine.Random.Range(-200 * 0.3f, 200 * 0.3f), 0, 0, "skill_magnet", "skill_magnet", false);
+                            var shovel = new SpineInstance(xx - (side * Stage.CELLWIDTH * 0.5f), yy + UnityEngine.Random.Range(-Stage.CELLHEIGHT * 0.3f, Stage.CELLHEIGHT * 0.3f), 0, 0, "skill_magnet", "skill_magnet", false);
                             shovel.SetDepth(-2);
                             shovel.SetScale(side, 1);
                             shovel.SetTimer(1);
@@ -318,8 +318,8 @@ public class Player : GridObject
                 gravity = 0;
                 // A cell is 150 units wide and 200 units tall, and a positive y means down the
                 // screen, which is negative Y.
-                nextX   = spine.X + 150 * x;
-                nextY   = spine.Y - 200 * y;
+                nextX   = spine.X + Stage.CELLWIDTH * x;
+                nextY   = spine.Y - Stage.CELLHEIGHT * y;
                 if (y > 0)
                 {
                     // Digging downward starts with a downward push so the drop begins right away
@@ -332,7 +332,7 @@ public class Player : GridObject
                 {
                     // A sideways step covers 150 units at 37.5 units per frame, which is 4 frames,
                     // with a small upward hop of 7.5.
-                    vx = x * 150 / 4f;
+                    vx = x * Stage.CELLWIDTH / 4f;
                     vy = 15 / 2f;
                     gravity = gravity0;
                     state = State.MovingSideways;

@@ -26,7 +26,7 @@ public class UITextPro : UIElement {
 		textObject = new GameObject("Text");
 		textObject.transform.parent = Main.objectContainer.transform;
 		// Pixels to world units.
-		textObject.transform.position = new Vector3(x*0.01f, y*0.01f, ui.defaultDepth-9);
+		textObject.transform.position = new Vector3(x*Logic.Position.SCALE, y*Logic.Position.SCALE, ui.defaultDepth-9);
 		textMesh = textObject.AddComponent<TextMeshPro>();
 		RectTransform rt = textObject.GetComponent<RectTransform>();
 		rt.sizeDelta = new Vector2(1, 1);
@@ -135,7 +135,7 @@ public class UITextPro : UIElement {
 	public override void Move(float x, float y) {
 		base.Move(x, y);
 		// Every move also resets z to depth.
-		textObject.transform.position = new Vector3(textObject.transform.position.x + x*0.01f, textObject.transform.position.y + y*0.01f, depth);
+		textObject.transform.position = new Vector3(textObject.transform.position.x + x*Logic.Position.SCALE, textObject.transform.position.y + y*Logic.Position.SCALE, depth);
 	}
 
 	public void SetDepth(float depth) {
@@ -175,7 +175,7 @@ public class UITextPro : UIElement {
 	public float GetWidth() {
 		textMesh.ForceMeshUpdate();
 		// Bounds are in world units; dividing by 0.01 gives pixels.
-		return textMesh.bounds.size.x / 0.01f;
+		return textMesh.bounds.size.x / Logic.Position.SCALE;
 	}
 
 	// For restarting the game since the elements need to be recreated
