@@ -680,9 +680,9 @@ public class Stage : Room
       // A negative row offset gives a random number of plain rows, between spaceMin and spaceMax
       // inclusive, before the next pattern starts.
       this.currentPatternRow = -1 * UnityEngine.Random.Range(spaceMin, spaceMax + 1);
-      // The horizontal position is limited using getRowCount() as the pattern's width, so that it
-      // fits in GRIDWIDTH columns.
-      this.currentPatternPos = UnityEngine.Random.Range(0, GRIDWIDTH - currentPattern.getRowCount() + 1);
+      // The horizontal position is limited by the pattern's width, so that it fits in GRIDWIDTH
+      // columns.
+      this.currentPatternPos = UnityEngine.Random.Range(0, GRIDWIDTH - currentPattern.GetWidth() + 1);
     }
   }
 

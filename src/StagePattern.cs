@@ -14,17 +14,17 @@ public class StagePattern {
     if (row < 0 || row >= pattern.GetLength(0)) {
       return null;
     }
-    string[] cells = new string[getRowCount()];
-    for (int i = 0; i < getRowCount(); i++) {
+    string[] cells = new string[GetWidth()];
+    for (int i = 0; i < GetWidth(); i++) {
       cells[i] = pattern[row, i];
     }
     return cells;
   }
 
   /// <summary>
-  /// This is the length of the second dimension, meaning the number of cells in each row.
+  /// The pattern's width: the length of the second dimension, the number of cells in each row.
   /// </summary>
-  public int getRowCount() {
+  public int GetWidth() {
     return pattern.GetLength(1);
   }
 }
