@@ -173,7 +173,7 @@ public class UIElement : Logic.Instance {
 			tr.localScale = new Vector3(xSc, ySc);
 			if (text != null) { // Text follows the image while the image tweens
 				// Text offsets scale with the image, then convert to world units.
-				text.SetPosition((X + textOffsetX*xSc)*0.01f, (Y + textOffsetY*ySc)*0.01f);
+				text.SetPosition((X + textOffsetX*xSc)*Logic.Position.SCALE, (Y + textOffsetY*ySc)*Logic.Position.SCALE);
 				text.SetScale(xSc, ySc);
 			}
 			yield return null;
@@ -188,7 +188,7 @@ public class UIElement : Logic.Instance {
 		Transform tr = inst.gameObj.transform;
 		float posX = tr.position.x, posY = tr.position.y;
 		// Pixels to world units.
-		x0 *= 0.01f; y0 *= 0.01f; x *= 0.01f; y *= 0.01f;
+		x0 *= Logic.Position.SCALE; y0 *= Logic.Position.SCALE; x *= Logic.Position.SCALE; y *= Logic.Position.SCALE;
 		float step = (speed) / Logic.Position.Distance(posX, posY, x, y) * Time.fixedUnscaledDeltaTime;
 		float t = 0; if (step > 0) while (t <= 1.0) {
 			t += step;
@@ -197,7 +197,7 @@ public class UIElement : Logic.Instance {
 				case "linear": default: posX = Mathf.Lerp(posX, x, t); posY = Mathf.Lerp(posY, y, t); break;
 			}
 			tr.position = new Vector3(posX, posY, inst.depth);
-			if (text != null) text.SetPosition(posX + textOffsetX*0.01f, posY + textOffsetY*0.01f);
+			if (text != null) text.SetPosition(posX + textOffsetX*Logic.Position.SCALE, posY + textOffsetY*Logic.Position.SCALE);
 			yield return null;
 		}
 		tr.position = new Vector3(x, y, inst.depth);
