@@ -369,7 +369,7 @@ public class Player : GridObject
         }
     }
 
-    public new Instance GetInstance()
+    public Instance GetInstance()
     {
         return instance;
     }
