@@ -61,22 +61,22 @@ public class SkillUpPopup : Popup {
             desc_key = "skill_up_description_" + skillNum.ToString();
         }
 
-        UITextPro text = new UITextPro(game.ui, x, y + 184, string.Empty, game.textLoader.Get(title_key));
-        text.SetSize(UITextPro.fontSizes.Large);
-        texts.Add(text);
+        UITextPro title = new UITextPro(game.ui, x, y + 184, string.Empty, game.textLoader.Get(title_key));
+        title.SetSize(UITextPro.fontSizes.Large);
+        texts.Add(title);
 
-        text = new UITextPro(game.ui, x - 35, y + 85, string.Empty, game.textLoader.Get("skill_name_" + skillNum.ToString()));
-        text.SetFont("regular");
-        text.Align("left");
-        texts.Add(text);
+        title = new UITextPro(game.ui, x - 35, y + 85, string.Empty, game.textLoader.Get("skill_name_" + skillNum.ToString()));
+        title.SetFont("regular");
+        title.Align("left");
+        texts.Add(title);
 
         // The description sits 118 units below the skill name row and wraps from the top left.
-        text = new UITextPro(game.ui, x - 35 + 128, y + 42 -118, string.Empty, game.textLoader.Get(desc_key));
-        text.SetFont("regular");
-        text.Align("left");
-        text.SetColor(Color.black);
-        text.SetWrapping(true, 1.0f, TMPro.TextAlignmentOptions.TopLeft);
-        texts.Add(text);
+        title = new UITextPro(game.ui, x - 35 + 128, y + 42 -118, string.Empty, game.textLoader.Get(desc_key));
+        title.SetFont("regular");
+        title.Align("left");
+        title.SetColor(Color.black);
+        title.SetWrapping(true, 1.0f, TMPro.TextAlignmentOptions.TopLeft);
+        texts.Add(title);
 
         foreach (UITextPro txt in texts) {
             txt.SetDepth(depth - 2);
