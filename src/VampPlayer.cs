@@ -15,7 +15,7 @@ public class VampPlayer
 		VAMPUnitySDK.setTestMode(false); // need to use true to test in client but remove when releasing
 		VAMPUnitySDK.setDebugMode(false); // give debug messages in the console before ready
 		
-		// Create gameObject and attach VampUnityListener component
+		// Create gameObject and attach the VampGameObject component
 		gameObj = new GameObject("VAMP");
 		gameObj.AddComponent<VampGameObject>();
 		// The receiver is wired to this player before initVAMP, so early callbacks can be

@@ -108,7 +108,7 @@ public class FlyingHaniwa : StageObject {
         var posX = x0;
         var posY = y0;
         // The step per fixed tick is scaled so travel speed is independent of distance; zero
-        // distance gives an infinite step, which is not positive, so the loop is skipped.
+        // distance gives an infinite step, so one pass lands on the target.
         var tStep = speed * 100 / Position.Distance(posX, posY, x, y) * Time.fixedDeltaTime;
         var t = 0f;
         if (tStep > 0) {
